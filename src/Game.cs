@@ -7,6 +7,12 @@ namespace AlienBreed
 {
 	public class Game
 	{
+		public enum LoadingScreenMagic
+		{
+			ReturnToMainMenu = -2,
+			ReturnToSavePoint = -3,
+		};
+
 		//
 		// Statics for the game thread
 		//

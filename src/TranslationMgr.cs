@@ -124,7 +124,7 @@ namespace AlienBreed
 			XmlDocument doc = new XmlDocument();
 			doc.XmlResolver = null;
 
-			FileStream fs = File.OpenRead("/Application/xml/"+language_name+".xml");
+			FileStream fs = File.OpenRead("Application/xml/"+language_name+".xml");
 
 			Encoding encode = System.Text.Encoding.GetEncoding("ISO-8859-1");
 			StreamReader sr = new StreamReader(fs, encode);

@@ -15,7 +15,7 @@ namespace AlienBreed
 		
 		public override void processLogic(float frametime)
 		{
-			if(SectionInGame.m_end_state != SectionInGame.GameState.GameState_None)
+			if(SectionInGame.m_end_state != SectionInGame.EndState.EndState_None)
 			{
 				return ;
 			}

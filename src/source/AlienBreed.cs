@@ -1,13 +1,6 @@
 using Sce.PlayStation.Core;					//	for graphics
 using Sce.PlayStation.Core.Input;			//	for input
-using AlienBreed.World;
-using AlienBreed.UI;
-using AlienBreed.Enemies;
-using AlienBreed.Weapons;
 using System;
-using AlienBreed.Items;
-using AlienBreed.Misc;
-using AlienBreed.Tutorial;
 using Sce.PlayStation.Core.Graphics;
 using Sce.PlayStation.Core.Imaging;
 using Sce.PlayStation.Core.Audio;

@@ -122,6 +122,14 @@ namespace AlienBreed {
 	// an entire tile map, consisting of n tilesets and n tile layers
 	// as well as some other jank we need.
 	public class TileMap {
+		public enum TileMask
+		{
+			TileMask_Ceiling = WorldInfo.DirectionCode.DOWN_CODE,
+			TileMask_Floor = WorldInfo.DirectionCode.UP_CODE,
+			TileMask_RightWall = WorldInfo.DirectionCode.RIGHT_CODE,
+			TileMask_LeftWall = WorldInfo.DirectionCode.LEFT_CODE,
+		};
+
 		
 		private static TileInfo m_NullTile;
 		
@@ -374,7 +382,7 @@ namespace AlienBreed {
 			XmlDocument doc = new XmlDocument();
 			doc.XmlResolver = null;
 
-            System.IO.FileStream fs = File.OpenRead("/Application/"+map_path+"/"+map_name+".tmx");
+            System.IO.FileStream fs = File.OpenRead("Application/"+map_path+"/"+map_name+".tmx");
 			System.IO.StreamReader sr = new System.IO.StreamReader(fs);
 			String txt = sr.ReadToEnd();
 			sr.Close();

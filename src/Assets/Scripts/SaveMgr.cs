@@ -435,6 +435,11 @@ namespace AlienBreed
 		const int MiscId_TotalPlayTime = 101;
 
 		const int MaxTrackedItems = 128;
+
+		public enum TrackedItem
+		{
+			TI_ToldAboutBodyJar = MiscId_FirstTime,
+		};
 		
 
 
@@ -446,8 +451,8 @@ namespace AlienBreed
 		{
 			const int buffersize = 11554;
 			const int upperlimit = 16384;	// 4k x 4 pages
-			const string SAVE_FILE = "/Documents/savedata.dat";
-			const string TEMP_FILE = "/Documents/temp.dat";
+			const string SAVE_FILE = "Documents/savedata.dat";
+			const string TEMP_FILE = "Documents/temp.dat";
 
             static byte[] m_buffer;
 			static int m_buffer_pos;

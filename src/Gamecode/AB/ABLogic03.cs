@@ -65,7 +65,7 @@ namespace AlienBreed
 
         override public void processLogic(float frametime)
         {
-            if (SectionInGame.m_end_state != SectionInGame.EndState.EndState_Continue)
+            if (SectionInGame.m_end_state != SectionInGame.EndState.EndState_None)
                 return;
 
             switch (m_state) {

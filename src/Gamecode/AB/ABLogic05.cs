@@ -75,7 +75,7 @@ namespace AlienBreed
 
         override public void processLogic(float frametime)
         {
-            if (SectionInGame.m_end_state != SectionInGame.EndState.EndState_Continue)
+            if (SectionInGame.m_end_state != SectionInGame.EndState.EndState_None)
                 return;
 
             switch (m_state) {

@@ -296,7 +296,7 @@ namespace AlienBreed
 			bool clicked = Controller.getClicked();
 			
 			uint allbuttons = 0xff0;
-			if((Controller.getDebouncedButtons() & allbuttons) != 0)
+			if(((uint)Controller.getDebouncedButtons() & allbuttons) != 0)
 			{
 				clicked = true;
 			}

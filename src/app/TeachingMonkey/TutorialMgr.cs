@@ -20,6 +20,12 @@ namespace AlienBreed
 
 	public class TutorialMgr
 	{
+		public enum TutorialTrigger
+		{
+			Trig_OPEN_DOOR_NEED_KEY = TileInfo.TileTypes.Type_Door_Top,
+			Trig_OPEN_DOOR_NO_KEY = TileInfo.TileTypes.Type_Door_Left,
+		};
+
 		//-----------------------------------------------------------------------------
 
 		public class TutTrigger
@@ -112,7 +118,7 @@ namespace AlienBreed
 			{
 				uint confirm_buttons=0xff0;
 					
-				if ((Controller.getDebouncedButtons() & confirm_buttons)!=0)
+				if (((uint)Controller.getDebouncedButtons() & confirm_buttons)!=0)
 				{
 					onUp();
 				}
@@ -330,7 +336,7 @@ namespace AlienBreed
 			{
 				uint confirm_buttons=0xff0;
 
-				if ((Controller.getDebouncedButtons() & confirm_buttons)!=0)
+				if (((uint)Controller.getDebouncedButtons() & confirm_buttons)!=0)
 				{
 					onUp();
 				}

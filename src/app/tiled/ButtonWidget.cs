@@ -52,7 +52,7 @@ namespace AlienBreed
 		}
 
         public ButtonWidget(Texture2D bitmap, int x, int y, int w, int h,
-			iRect uv, cbButton cb_down, cbButton cb_up)
+			iRect uv, cbButton cb_down, cbButton cb_up = null)
             : base()
 		{
 			initialise(bitmap, x, y, w, h, uv, cb_down, cb_up);

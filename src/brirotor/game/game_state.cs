@@ -6,6 +6,7 @@ namespace AlienBreed
         {
             Anim_Invalid = -1,
             Anim_Manual = 0,
+            Anim_None = Anim_Manual,
             Anim_Loop,
             Anim_PingPong,
             Anim_OneShot,
@@ -51,7 +52,7 @@ namespace AlienBreed
         public static void loadAnims(string path, string name)
         {
             System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
-            System.IO.FileStream fs = System.IO.File.OpenRead("/Application/" + path + "/" + name + ".xml");
+            System.IO.FileStream fs = System.IO.File.OpenRead("Application/" + path + "/" + name + ".xml");
             System.IO.StreamReader sr = new System.IO.StreamReader(fs);
             string content = sr.ReadToEnd();
             sr.Close();
@@ -404,7 +405,7 @@ namespace AlienBreed
                 this.setAnim(anim, frame);
             }
 
-            public void setFrame(int ix, bool force_apply)
+            public void setFrame(int ix, bool force_apply = false)
             {
                 if (m_anim == null)
                     return;

@@ -1,4 +1,3 @@
-using JALVODEXFramework;
 
 namespace AlienBreed
 {

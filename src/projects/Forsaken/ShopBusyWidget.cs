@@ -2,10 +2,7 @@ using Sce.PlayStation.Core;
 using Sce.PlayStation.Core.Input;
 using Sce.PlayStation.Core.Audio;
 using Sce.PlayStation.Core.Graphics;
-using Sce.PlayStation.HighLevel.GameEngine2D;
 
-using JALVODEXFramework;
-using AlienBreed.Utilities;
 
 namespace AlienBreed
 {
@@ -29,7 +26,7 @@ namespace AlienBreed
 
 		public ShopBusyWidget( int x, int y, int w, int h )
 		{
-			m_action_filter				= (uint)(ActionFlags.Action_rendertouch | ActionFlags.Action_Up );
+			m_action_filter				= (uint)(WidgetBase.Action.Action_OnTouch | WidgetBase.Action.Action_OnDrag);
 
 			m_x							= x;
 			m_y							= y;

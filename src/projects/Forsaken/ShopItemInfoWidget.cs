@@ -1,11 +1,8 @@
 using Sce.PlayStation.Core;
 using Sce.PlayStation.Core.Input;
 using Sce.PlayStation.Core.Graphics;
-using Sce.PlayStation.HighLevel.GameEngine2D;
 
-using JALVODEXFramework;
 using Sce.PlayStation.Core.Audio;
-using AlienBreed.Utilities;
 
 namespace AlienBreed
 {

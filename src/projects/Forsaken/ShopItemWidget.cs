@@ -3,10 +3,7 @@ using Sce.PlayStation.Core;
 using Sce.PlayStation.Core.Input;
 using Sce.PlayStation.Core.Audio;
 using Sce.PlayStation.Core.Graphics;
-using Sce.PlayStation.HighLevel.GameEngine2D;
 
-using JALVODEXFramework;
-using AlienBreed.Utilities;
 
 namespace AlienBreed
 {
@@ -36,7 +33,7 @@ namespace AlienBreed
 
 		public ShopItemWidget(int x,int y, int w, ShopMgr.PRODUCT_INFO pi ) : base( Game.m_button_edges_txtr, x, y, w, ShopItemWidget.ItemHeight, new iRect(0,0,1024,80, 1024,256) )
 		{
-			m_action_filter				= (uint)(ActionFlags.Action_rendertouch | ActionFlags.Action_Up );
+			m_action_filter				= (uint)(WidgetBase.Action.Action_OnTouch | WidgetBase.Action.Action_OnDrag);
 			m_icons						= Game.m_icons_txtr;
 			m_product_icons				= Game.m_all_icons_txtr;
 			m_double_draw_on_press		= true;

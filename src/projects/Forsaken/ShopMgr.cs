@@ -21,6 +21,13 @@ namespace AlienBreed
 			Type_Cnt
 		};
 
+		public const int PRODUCT_WEAPON = (int)ProductType.Type_Weapon;
+		public const int PRODUCT_MAP = (int)ProductType.Type_HandMap;
+		public const int PRODUCT_AMMO = (int)ProductType.Type_AmmoPack;
+		public const int PRODUCT_FIRSTAID = (int)ProductType.Type_MedPack;
+		public const int PRODUCT_KEY = (int)ProductType.Type_KeyPack;
+		public const int PRODUCT_EXTRA_LIFE = (int)ProductType.Type_LifePack;
+
 		public enum State
 		{
 			Idle,

@@ -419,12 +419,12 @@ namespace AlienBreed
 			{
 				if (CSound.ismusicplaying() == -1)
 				{
-					CSound.playmusic((int)SFX.SFX_EN_AL_BOSS);
+					CSound.playmusic((int)Music.BOSS);
 				}
 			}
 			else
 			{
-				if (CSound.ismusicplaying() == (int)SFX.SFX_EN_AL_BOSS)
+				if (CSound.ismusicplaying() == (int)Music.BOSS)
 
 				{
 					CSound.stopmusic();

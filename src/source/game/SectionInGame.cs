@@ -582,7 +582,7 @@ namespace AlienBreed
 		{
 			iRect render_region = new iRect();
 
-			SpriteFont font = Game.m_font;
+			Font font = Game.m_font;
 
 			ViewManager.initialiseGameScreen();
 

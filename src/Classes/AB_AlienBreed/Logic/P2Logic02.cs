@@ -80,7 +80,7 @@ public class P2Logic02 : GameLogic
     
     public override void processLogic(float frametime)
     {
-        if(SectionInGame.m_end_state!=SectionInGame.EndState.EndState_Running ) {
+        if(SectionInGame.m_end_state!=SectionInGame.EndState.EndState_None ) {
 			return;
 			
 		}

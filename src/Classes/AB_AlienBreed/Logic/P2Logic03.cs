@@ -150,7 +150,7 @@ public class P2Logic03 : GameLogic
     
     public override void processLogic(float frametime)
     {
-        if(SectionInGame.m_end_state!=SectionInGame.EndState.EndState_Running ) {
+        if(SectionInGame.m_end_state!=SectionInGame.EndState.EndState_None ) {
 			return;
 			
 		}

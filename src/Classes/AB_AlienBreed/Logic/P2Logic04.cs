@@ -113,7 +113,7 @@ public class P2Logic04 : GameLogic
 
     public override void processLogic(float frametime)
     {
-        if(SectionInGame.m_end_state!=SectionInGame.EndState.EndState_Running) {
+        if(SectionInGame.m_end_state!=SectionInGame.EndState.EndState_None) {
 			return;
 			
 		}

@@ -4,8 +4,6 @@ using Sce.PlayStation.Core;
 using Sce.PlayStation.Core.Environment;
 using Sce.PlayStation.Core.Graphics;
 
-using Yeti.MathU;
-using Yeti.Sfx;
 
 namespace AlienBreed
 {	

@@ -96,7 +96,7 @@ namespace AlienBreed
         public override void processLogic(float frametime)
         {
             //if the level has already been completed do nothing
-            if (SectionInGame.m_end_state != SectionInGame.EndLevelState.ELS_Mode_None)
+            if (SectionInGame.m_end_state != SectionInGame.EndState.EndState_None)
             {
                 return;
             }
@@ -145,7 +145,7 @@ namespace AlienBreed
         public override void processLogic(float frametime)
         {
             //if the level has already been completed do nothing
-            if (SectionInGame.m_end_state != SectionInGame.EndLevelState.ELS_Mode_None)
+            if (SectionInGame.m_end_state != SectionInGame.EndState.EndState_None)
             {
                 return;
             }
@@ -248,7 +248,7 @@ namespace AlienBreed
         public override void processLogic(float frametime)
         {
             //if the level has already been completed do nothing
-            if (SectionInGame.m_end_state != SectionInGame.EndLevelState.ELS_Mode_None)
+            if (SectionInGame.m_end_state != SectionInGame.EndState.EndState_None)
             {
                 return;
             }
@@ -307,7 +307,7 @@ namespace AlienBreed
         public override void processLogic(float frametime)
         {
             //if the level has already been completed do nothing
-            if (SectionInGame.m_end_state != SectionInGame.EndLevelState.ELS_Mode_None)
+            if (SectionInGame.m_end_state != SectionInGame.EndState.EndState_None)
             {
                 return;
             }
@@ -408,7 +408,7 @@ namespace AlienBreed
         public override void processLogic(float frametime)
         {
             //if the level has already been completed do nothing
-            if (SectionInGame.m_end_state != SectionInGame.EndLevelState.ELS_Mode_None)
+            if (SectionInGame.m_end_state != SectionInGame.EndState.EndState_None)
             {
                 return;
             }
@@ -467,7 +467,7 @@ namespace AlienBreed
         public override void processLogic(float frametime)
         {
             //if the level has already been completed do nothing
-            if (SectionInGame.m_end_state != SectionInGame.EndLevelState.ELS_Mode_None)
+            if (SectionInGame.m_end_state != SectionInGame.EndState.EndState_None)
             {
                 return;
             }
@@ -540,7 +540,7 @@ namespace AlienBreed
         public override void processLogic(float frametime)
         {
             //if the level has already been completed do nothing
-            if (SectionInGame.m_end_state != SectionInGame.EndLevelState.ELS_Mode_None)
+            if (SectionInGame.m_end_state != SectionInGame.EndState.EndState_None)
             {
                 return;
             }
@@ -707,7 +707,7 @@ namespace AlienBreed
         public override void processLogic(float frametime)
         {
             //if the level has already been completed do nothing
-            if (SectionInGame.m_end_state != SectionInGame.EndLevelState.ELS_Mode_None)
+            if (SectionInGame.m_end_state != SectionInGame.EndState.EndState_None)
             {
                 return;
             }
@@ -890,7 +890,7 @@ namespace AlienBreed
         public override void processLogic(float frametime)
         {
             //if the level has already been completed do nothing
-            if (SectionInGame.m_end_state != SectionInGame.EndLevelState.ELS_Mode_None)
+            if (SectionInGame.m_end_state != SectionInGame.EndState.EndState_None)
             {
                 return;
             }
@@ -1040,7 +1040,7 @@ namespace AlienBreed
         public override void processLogic(float frametime)
         {
             //if the level has already been completed do nothing
-            if (SectionInGame.m_end_state != SectionInGame.EndLevelState.ELS_Mode_None)
+            if (SectionInGame.m_end_state != SectionInGame.EndState.EndState_None)
             {
                 return;
             }

@@ -318,7 +318,7 @@ namespace AlienBreed
         public override void processLogic(float frametime)
         {
             //if the level has already been completed do nothing
-            if (SectionInGame.m_end_state != SectionInGame.EndLevelState.ELS_Mode_None)
+            if (SectionInGame.m_end_state != SectionInGame.EndState.EndState_None)
             {
                 return;
             }

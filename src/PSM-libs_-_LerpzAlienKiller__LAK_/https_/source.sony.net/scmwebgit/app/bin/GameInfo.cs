@@ -9,6 +9,14 @@ namespace AlienBreed
 	/// </summary>
 	public class GameInfo
 	{
+		public enum storyID
+		{
+			StoryLevel_AB = 0,
+			StoryLevel_ABSE = 1,
+			StoryLevel_Convergence = 3,
+			StoryLevel_Valiance = 4,
+		};
+
 		// Number of weapon types that can be configured
 		private const int NUM_WEAPONS = 13;
 
@@ -128,7 +136,7 @@ namespace AlienBreed
 			// Read game configuration data into memory
 			System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
 			doc.XmlResolver = null;										// Do not resolve external entities
-			FileStream fs = File.OpenRead("/Application/xml/" + fullname);		// Open the configuration file.
+			FileStream fs = File.OpenRead("Application/xml/" + fullname);		// Open the configuration file.
 			StreamReader sr = new StreamReader(fs);						// Set up a stream reader linked to this file
 			string contents = sr.ReadToEnd();							// Read the entire contents of the file into a string variable.
 			sr.Close();													// Close the stream reader
