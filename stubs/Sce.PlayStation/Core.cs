@@ -23,7 +23,7 @@ namespace Sce.PlayStation.Core
 		}
 	}
 
-	// Row-major 4x4 matrix; a point is transformed as a row vector: p' = p * M (translation in M41..M43)
+	// 4x4 matrix, rows M1x..M4x; the game's screen matrices keep the translation in M41..M43
 	public struct Matrix4
 	{
 		public float M11, M12, M13, M14;
@@ -40,14 +40,6 @@ namespace Sce.PlayStation.Core
 			M21 = m21; M22 = m22; M23 = m23; M24 = m24;
 			M31 = m31; M32 = m32; M33 = m33; M34 = m34;
 			M41 = m41; M42 = m42; M43 = m43; M44 = m44;
-		}
-
-		public Vector4 Transform( Vector4 v )
-		{
-			return new Vector4( v.X * M11 + v.Y * M21 + v.Z * M31 + v.W * M41,
-								v.X * M12 + v.Y * M22 + v.Z * M32 + v.W * M42,
-								v.X * M13 + v.Y * M23 + v.Z * M33 + v.W * M43,
-								v.X * M14 + v.Y * M24 + v.Z * M34 + v.W * M44 );
 		}
 	}
 

@@ -160,13 +160,7 @@ namespace Sce.PlayStation.Core.Graphics
 
 	public class VertexBuffer : IDisposable
 	{
-		public int VertexCount, IndexCount;
-
-		public VertexBuffer( int vertices, int indices, params VertexFormat[] formats )
-		{
-			VertexCount = vertices;
-			IndexCount = indices;
-		}
+		public VertexBuffer( int vertices, int indices, params VertexFormat[] formats ) { }
 
 		public void SetIndices( ushort[] indices ) { }
 		public void SetIndices( ushort[] indices, int to, int from, int count ) { }
