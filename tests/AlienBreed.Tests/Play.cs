@@ -21,6 +21,9 @@ namespace AlienBreed.Tests
 			if (fresh_save && Directory.Exists("Documents"))
 				Directory.Delete("Documents", true);
 			GraphicsContext.Paced = false;
+			// a new process starts with the save file closed and no texts
+			typeof(SaveMgr.Serialise).GetField("m_writemode", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+			TranslationMgr.close();
 			SystemEvents.Quit = () => throw new InputEnded();
 			AppMain.Initialize();
 			Game.init();
