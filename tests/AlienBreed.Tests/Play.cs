@@ -20,6 +20,8 @@ namespace AlienBreed.Tests
 		{
 			if (fresh_save && Directory.Exists("Documents"))
 				Directory.Delete("Documents", true);
+			// the game boots once a process: a save written before this boot leaves the writer's mode set
+			typeof(SaveMgr.Serialise).GetField("m_writemode", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
 			GraphicsContext.Paced = false;
 			SystemEvents.Quit = () => throw new InputEnded();
 			AppMain.Initialize();
@@ -48,6 +50,31 @@ namespace AlienBreed.Tests
 		public static Game.UISection section()
 		{
 			return (Game.UISection)typeof(Game).GetField("m_current_section", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+		}
+
+		// a finger put down at screen pixel (x, y) and lifted on the next frame
+		public static string tap(int x, int y)
+		{
+			return "1 touch " + x + " " + y + "\n1";
+		}
+
+		// a finger put down at (x0, y0), moved to (x1, y1), held still there, then lifted
+		public static string drag(int x0, int y0, int x1, int y1)
+		{
+			return "1 touch " + x0 + " " + y0 + "\n10 touch " + x1 + " " + y1 + "\n1";
+		}
+
+		// a static field of the game's, public or not
+		public static object field(Type type, string name)
+		{
+			return type.GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+		}
+
+		// on the main menu: drags the carousel back to its first item, then on to item n (0 Play, 1 Mode, 2 Shop,
+		// 3 Get credits, 4 Options), taps it and waits for its screen
+		public static void mainMenu(int item)
+		{
+			run(drag(420, 380, 950, 380), drag(540, 380, 540 - 119 * item, 380), tap(480, 380), "30");
 		}
 
 		// boots through the legal screens to the main menu

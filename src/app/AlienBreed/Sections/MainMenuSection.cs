@@ -216,6 +216,7 @@ namespace AlienBreed
         Game.play(SFX.SFX_SELECT);
 
         SaveMgr.setRetroMode(!SaveMgr.isRetroMode());
+        SaveMgr.write();
 
         /* whenever the game mode changes, make menu restart music */
         CSound.stopmusic();
