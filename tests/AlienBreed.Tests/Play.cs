@@ -20,8 +20,9 @@ namespace AlienBreed.Tests
 		{
 			if (fresh_save && Directory.Exists("Documents"))
 				Directory.Delete("Documents", true);
-			// the game boots once a process: a save written before this boot leaves the writer's mode set
+			// the game boots once a process: what an earlier boot left in statics that a new process starts without
 			typeof(SaveMgr.Serialise).GetField("m_writemode", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+			ShopUI.m_got_products = false;
 			GraphicsContext.Paced = false;
 			SystemEvents.Quit = () => throw new InputEnded();
 			AppMain.Initialize();
