@@ -20,8 +20,13 @@ namespace AlienBreed.Tests
 		{
 			if (fresh_save && Directory.Exists("Documents"))
 				Directory.Delete("Documents", true);
-			// the game boots once a process: what an earlier boot left in statics that a new process starts without
-			typeof(SaveMgr.Serialise).GetField("m_writemode", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+			// the game boots once a process: clear what an earlier boot left in statics a new process starts without
+			set(typeof(SaveMgr.Serialise), "m_writemode", false);
+			set(typeof(Achievements), "m_tot_achievements", 0);
+			set(typeof(Achievements), "m_completed_cnt", 0);
+			set(typeof(Achievements), "m_completed_next", 0);
+			set(typeof(Achievements), "m_completed_free", 0);
+			set(typeof(Achievements), "m_display_achievement_time", 0.0f);
 			ShopUI.m_got_products = false;
 			GraphicsContext.Paced = false;
 			SystemEvents.Quit = () => throw new InputEnded();
@@ -69,6 +74,11 @@ namespace AlienBreed.Tests
 		public static object field(Type type, string name)
 		{
 			return type.GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+		}
+
+		static void set(Type type, string name, object value)
+		{
+			type.GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, value);
 		}
 
 		// on the main menu: drags the carousel back to its first item, then on to item n (0 Play, 1 Mode, 2 Shop,
