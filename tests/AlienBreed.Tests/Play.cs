@@ -91,6 +91,16 @@ namespace AlienBreed.Tests
 			run(drag(420, 380, 950, 380), drag(540, 380, 540 - 119 * item, 380), tap(480, 380), "30");
 		}
 
+		// from the main menu: Play, Alien Breed, deck 1, Start, a tap through the prologue and the landing bay, and one
+		// past the controls overlay a first deck shows (needs Application/levels/ab01)
+		public static void intoDeck1()
+		{
+			mainMenu(0);
+			run(tap(480, 180), "30", tap(480, 134), "10", tap(650, 385), "30", tap(480, 272), "90", tap(480, 272), "90", tap(480, 272), "5");
+			Assert.IsType<SectionInGame>(section());
+			Assert.Equal(SectionInGame.Mode.ModePlaying, SectionInGame.m_game_mode);
+		}
+
 		// boots through the legal screens to the main menu
 		public static void toMainMenu()
 		{
