@@ -20,6 +20,14 @@ namespace AlienBreed.Tests
 		{
 			if (fresh_save && Directory.Exists("Documents"))
 				Directory.Delete("Documents", true);
+			// the game boots once a process: clear what an earlier boot left in statics a new process starts without
+			set(typeof(SaveMgr.Serialise), "m_writemode", false);
+			set(typeof(Achievements), "m_tot_achievements", 0);
+			set(typeof(Achievements), "m_completed_cnt", 0);
+			set(typeof(Achievements), "m_completed_next", 0);
+			set(typeof(Achievements), "m_completed_free", 0);
+			set(typeof(Achievements), "m_display_achievement_time", 0.0f);
+			ShopUI.m_got_products = false;
 			GraphicsContext.Paced = false;
 			// a new process starts with the save file closed and no texts
 			typeof(SaveMgr.Serialise).GetField("m_writemode", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
@@ -51,6 +59,46 @@ namespace AlienBreed.Tests
 		public static Game.UISection section()
 		{
 			return (Game.UISection)typeof(Game).GetField("m_current_section", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+		}
+
+		// a finger put down at screen pixel (x, y) and lifted on the next frame
+		public static string tap(int x, int y)
+		{
+			return "1 touch " + x + " " + y + "\n1";
+		}
+
+		// a finger put down at (x0, y0), moved to (x1, y1), held still there, then lifted
+		public static string drag(int x0, int y0, int x1, int y1)
+		{
+			return "1 touch " + x0 + " " + y0 + "\n10 touch " + x1 + " " + y1 + "\n1";
+		}
+
+		// a static field of the game's, public or not
+		public static object field(Type type, string name)
+		{
+			return type.GetField(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+		}
+
+		static void set(Type type, string name, object value)
+		{
+			type.GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, value);
+		}
+
+		// on the main menu: drags the carousel back to its first item, then on to item n (0 Play, 1 Mode, 2 Shop,
+		// 3 Get credits, 4 Options), taps it and waits for its screen
+		public static void mainMenu(int item)
+		{
+			run(drag(420, 380, 950, 380), drag(540, 380, 540 - 119 * item, 380), tap(480, 380), "30");
+		}
+
+		// from the main menu: Play, Alien Breed, deck 1, Start, a tap through the prologue and the landing bay, and one
+		// past the controls overlay a first deck shows (needs Application/levels/ab01)
+		public static void intoDeck1()
+		{
+			mainMenu(0);
+			run(tap(480, 180), "30", tap(480, 134), "10", tap(650, 385), "30", tap(480, 272), "90", tap(480, 272), "90", tap(480, 272), "5");
+			Assert.IsType<SectionInGame>(section());
+			Assert.Equal(SectionInGame.Mode.ModePlaying, SectionInGame.m_game_mode);
 		}
 
 		// boots through the legal screens to the main menu
