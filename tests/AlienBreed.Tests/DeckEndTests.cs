@@ -27,6 +27,9 @@ namespace AlienBreed.Tests
 			Assert.Equal(2, ((int)Play.field(typeof(SectionLoadingScreen), "m_entercode") & 0xff) + 1);
 			Assert.True(SaveMgr.isDeckUnlocked(0, 2));
 			Assert.True(SaveMgr.getDeckComplete(0, 1));
+
+			Play.boot(false);	// a restart reads it back
+			Assert.True(SaveMgr.isDeckUnlocked(0, 2));
 		}
 
 		[Fact]

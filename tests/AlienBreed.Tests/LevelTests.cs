@@ -11,12 +11,6 @@ namespace AlienBreed.Tests
 		// along corridor A to the wall under the lair, up into it (the boss shows), back down, and fire up at the boss
 		const string Boss = "480 Right|45 Up|60 Down|480 Triangle|150";
 
-		// a finger put down at screen pixel (x, y) and lifted on the next frame
-		static string tap(int x = 480, int y = 272)
-		{
-			return "1 touch " + x + " " + y + "\n1";
-		}
-
 		static bool playing()
 		{
 			return Play.section() is SectionInGame && SectionInGame.m_game_mode == SectionInGame.Mode.ModePlaying;
@@ -31,7 +25,7 @@ namespace AlienBreed.Tests
 			Game.setNextSection(Game.m_section_loading_screen, SectionInGame.encodeEnterCode(world, deck - 1, false));
 			Play.run("5");
 			for (int i = 0; i < 5 && !playing(); i++)
-				Play.run(tap(), Play.section() is SectionInGame ? "1" : "70");
+				Play.run(Play.tap(480, 272), Play.section() is SectionInGame ? "1" : "70");
 			Assert.True(playing());
 		}
 
@@ -55,7 +49,7 @@ namespace AlienBreed.Tests
 			}
 		}
 
-		// (ab01's logic, the lift reached, is the done condition's test below)
+		// (ab01's logic, the lift reached from the main menu, is DeckEndTests')
 		[Theory]
 		[InlineData(4, 2, "300 Right|30 Circle|180 Up|60")]	// fr02: the power dome, then its countdown to the lift
 		[InlineData(1, 3, "180 Circle|420 Right|60")]	// abse03: the three fire-door switches, then the countdown
@@ -85,28 +79,6 @@ namespace AlienBreed.Tests
 			Play.run("420");
 			Assert.IsType<SectionLoadingScreen>(Play.section());
 			Assert.Equal(SectionLoadingScreen.LoadMode.Mode_Dead, typeof(SectionLoadingScreen).GetField("m_mode", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null));
-		}
-
-		// issue 3's done condition
-		[Fact]
-		public void deck1PickedFromTheMainMenuEndsAtItsLiftAndDeck2StaysUnlockedOverARestart()
-		{
-			Play.toMainMenu();
-			// the carousel dragged back to Play and tapped; Alien Breed, deck 1, Start; the prologue, the landing bay and
-			// the controls overlay tapped through
-			Play.run("1 touch 420 380", "10 touch 950 380", "1", tap(480, 380), "30", tap(480, 180), "30", tap(480, 134), "10",
-				tap(650, 385), "30", tap(), "90", tap(), "90", tap(), "5");
-			Assert.True(playing());
-			Assert.Equal("ABLogic01", logic());
-
-			Play.run("300 Right");
-			Assert.Equal(SectionInGame.Mode.ModeResults, SectionInGame.m_game_mode);
-			Assert.Equal(SectionInGame.EndState.EndState_LevelComplete, SectionInGame.m_end_state);
-			Assert.False(SaveMgr.isDeckUnlocked(0, 2));
-
-			Play.run("180", "1 Cross", "90");	// past the tally to the deck lift
-			Play.boot(false);
-			Assert.True(SaveMgr.isDeckUnlocked(0, 2));
 		}
 	}
 }
