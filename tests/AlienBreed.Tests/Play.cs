@@ -29,8 +29,8 @@ namespace AlienBreed.Tests
 			set(typeof(Achievements), "m_display_achievement_time", 0.0f);
 			ShopUI.m_got_products = false;
 			GraphicsContext.Paced = false;
-			// a new process starts with the save file closed and no texts
-			typeof(SaveMgr.Serialise).GetField("m_writemode", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+			if (Game.m_world_info != null)
+				Game.leaveWorld();
 			TranslationMgr.close();
 			SystemEvents.Quit = () => throw new InputEnded();
 			AppMain.Initialize();

@@ -6,7 +6,7 @@ using Xunit;
 namespace AlienBreed.Tests
 {
 	// Shots as a player fires them, in the decks the game ships
-	public class WeaponTests : IDisposable
+	public class WeaponTests
 	{
 		// enters a deck as the deck info's Start does and dismisses the first-time controls overlay
 		static Player enter(int world, int deck_ix0)
@@ -26,12 +26,6 @@ namespace AlienBreed.Tests
 				alien.setPos(wx, wy);
 				Play.run("1 " + buttons);
 			}
-		}
-
-		// leaves the deck as SectionInGame.leave does, so no entity outlives the test
-		public void Dispose()
-		{
-			Game.leaveWorld();
 		}
 
 		[Fact]
