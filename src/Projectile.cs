@@ -179,14 +179,9 @@ namespace AlienBreed
 			public bool m_hit = false;
 		};
 
-		// Live projectiles
-		private static Projectile m_first = null;
+		// Live projectiles (they are entities: Entity's list holds them)
 		private static int m_num_projectiles = 0;
 		private static int m_stream_shots = 0;
-
-		private Projectile m_next;
-		private Projectile m_prev;
-		private bool m_linked;
 
 		private Projectile_Type m_type;
 		private bool m_by_player;
@@ -214,14 +209,12 @@ namespace AlienBreed
 				m_weapon_descs[i] = TranslationMgr.get(m_desc_keys[i]);
 			}
 
-			m_first = null;
 			m_num_projectiles = 0;
 		}
 
+		// nothing of its own to drop: the Entity.close() that follows deletes the shots, and deleteme keeps the count
 		public static void leaveWorld()
 		{
-			while (m_first != null)
-				m_first.deleteme();
 		}
 
 		// Fire one round of the weapon from (ix,iy), 16.16 world px, towards dir (0..4095, 0 up, clockwise).
@@ -277,12 +270,6 @@ namespace AlienBreed
 		// Appended to the entity list, so shots are drawn over the player and the aliens
 		private Projectile(Projectile_Type type, int ix, int iy, int dir, bool by_player, Volley volley) : base(true)
 		{
-			m_next = m_first;
-			if (m_next != null)
-				m_next.m_prev = this;
-			m_prev = null;
-			m_first = this;
-			m_linked = true;
 			m_num_projectiles++;
 
 			int t = (int)type;
@@ -318,22 +305,7 @@ namespace AlienBreed
 
 		protected override void deleteme()
 		{
-			if (m_linked)
-			{
-				m_linked = false;
-				m_num_projectiles--;
-
-				if (m_prev != null)
-					m_prev.m_next = m_next;
-				else
-					m_first = m_next;
-				if (m_next != null)
-					m_next.m_prev = m_prev;
-
-				m_prev = null;
-				m_next = null;
-			}
-
+			m_num_projectiles--;
 			base.deleteme();
 		}
 

@@ -26,35 +26,31 @@ namespace Sce.PlayStation.Core.Audio
 		public void Dispose() { }
 	}
 
-	public class SoundPlayer : IDisposable
+	// what a sound's and a music's player share: Playing from Play() until Stop(), or, not looping, until its first frame has passed
+	public abstract class AudioPlayer : IDisposable
 	{
-		Sound m_sound;
+		string m_trace_line;
 		bool m_playing;
 		int m_start_frame;
 
 		public float Volume = 1.0f;
 		public bool Loop = false;
 
-		public SoundPlayer( Sound sound )
+		protected AudioPlayer( string kind, string path )
 		{
-			m_sound = sound;
+			m_trace_line = kind + " " + path;
 		}
 
-		public SoundStatus Status
+		protected bool isPlaying()
 		{
-			get
-			{
-				if ( m_playing && ( Loop || GraphicsContext.FrameCount <= m_start_frame ) )
-					return SoundStatus.Playing;
-				return SoundStatus.Stopped;
-			}
+			return m_playing && ( Loop || GraphicsContext.FrameCount <= m_start_frame );
 		}
 
 		public void Play()
 		{
 			m_playing = true;
 			m_start_frame = GraphicsContext.FrameCount;
-			GraphicsContext.trace( "sound " + m_sound.Path );
+			GraphicsContext.trace( m_trace_line );
 		}
 
 		public void Stop()
@@ -65,6 +61,16 @@ namespace Sce.PlayStation.Core.Audio
 		public void Dispose()
 		{
 			m_playing = false;
+		}
+	}
+
+	public class SoundPlayer : AudioPlayer
+	{
+		public SoundPlayer( Sound sound ) : base( "sound", sound.Path ) { }
+
+		public SoundStatus Status
+		{
+			get { return isPlaying() ? SoundStatus.Playing : SoundStatus.Stopped; }
 		}
 	}
 
@@ -85,45 +91,13 @@ namespace Sce.PlayStation.Core.Audio
 		public void Dispose() { }
 	}
 
-	public class BgmPlayer : IDisposable
+	public class BgmPlayer : AudioPlayer
 	{
-		Bgm m_bgm;
-		bool m_playing;
-		int m_start_frame;
-
-		public float Volume = 1.0f;
-		public bool Loop = false;
-
-		public BgmPlayer( Bgm bgm )
-		{
-			m_bgm = bgm;
-		}
+		public BgmPlayer( Bgm bgm ) : base( "bgm", bgm.Path ) { }
 
 		public BgmStatus Status
 		{
-			get
-			{
-				if ( m_playing && ( Loop || GraphicsContext.FrameCount <= m_start_frame ) )
-					return BgmStatus.Playing;
-				return BgmStatus.Stopped;
-			}
-		}
-
-		public void Play()
-		{
-			m_playing = true;
-			m_start_frame = GraphicsContext.FrameCount;
-			GraphicsContext.trace( "bgm " + m_bgm.Path );
-		}
-
-		public void Stop()
-		{
-			m_playing = false;
-		}
-
-		public void Dispose()
-		{
-			m_playing = false;
+			get { return isPlaying() ? BgmStatus.Playing : BgmStatus.Stopped; }
 		}
 	}
 }
