@@ -1,4 +1,3 @@
-using System.Reflection;
 using AlienBreed;
 using Xunit;
 
@@ -31,7 +30,7 @@ namespace AlienBreed.Tests
 
 		static string logic()
 		{
-			return typeof(GameLogic).GetField("m_logic", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null).GetType().Name;
+			return Play.field(typeof(GameLogic), "m_logic").GetType().Name;
 		}
 
 		[Fact]
@@ -78,7 +77,7 @@ namespace AlienBreed.Tests
 
 			Play.run("420");
 			Assert.IsType<SectionLoadingScreen>(Play.section());
-			Assert.Equal(SectionLoadingScreen.LoadMode.Mode_Dead, typeof(SectionLoadingScreen).GetField("m_mode", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null));
+			Assert.Equal(SectionLoadingScreen.LoadMode.Mode_Dead, Play.field(typeof(SectionLoadingScreen), "m_mode"));
 		}
 	}
 }

@@ -58,7 +58,7 @@ namespace AlienBreed.Tests
 
 		public static Game.UISection section()
 		{
-			return (Game.UISection)typeof(Game).GetField("m_current_section", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+			return (Game.UISection)field(typeof(Game), "m_current_section");
 		}
 
 		// a finger put down at screen pixel (x, y) and lifted on the next frame
