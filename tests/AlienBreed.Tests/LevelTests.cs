@@ -51,7 +51,7 @@ namespace AlienBreed.Tests
 		// (ab01's logic, the lift reached from the main menu, is DeckEndTests')
 		[Theory]
 		[InlineData(4, 2, "300 Right|30 Circle|180 Up|60")]	// fr02: the power dome, then its countdown to the lift
-		[InlineData(1, 3, "180 Circle|420 Right|60")]	// abse03: the three fire-door switches, then the countdown
+		[InlineData(1, 3, "180 Circle|30 Right|1 Cross|420 Right|60")]	// abse03: the three fire-door switches (and the fire-door tip on the way), then the countdown
 		[InlineData(0, 3, Boss + "|240 Down|600 Left|60")]	// ab03: the boss, then the exit switch and the countdown
 		[InlineData(1, 5, Boss + "|240 Down|600 Left|60")]	// abse05: the boss, then the countdown
 		[InlineData(1, 9, "360|420 Right|60")]	// abse09: the countdown starts by itself

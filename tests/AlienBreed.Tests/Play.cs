@@ -101,6 +101,16 @@ namespace AlienBreed.Tests
 			Assert.Equal(SectionInGame.Mode.ModePlaying, SectionInGame.m_game_mode);
 		}
 
+		// after a boot, enters a deck as the deck info's Start does and dismisses the first-time controls overlay
+		public static Player enterDeck(int world, int deck_ix0, bool fresh_save = true)
+		{
+			boot(fresh_save);
+			Game.setNextSection(Game.m_section_in_game, SectionInGame.encodeEnterCode(world, deck_ix0, false));
+			run("1", "1 Cross", "1");
+			Assert.Equal(SectionInGame.Mode.ModePlaying, SectionInGame.m_game_mode);
+			return Player.m_players[0];
+		}
+
 		// boots through the legal screens to the main menu
 		public static void toMainMenu()
 		{

@@ -8,16 +8,6 @@ namespace AlienBreed.Tests
 	// Shots as a player fires them, in the decks the game ships
 	public class WeaponTests
 	{
-		// enters a deck as the deck info's Start does and dismisses the first-time controls overlay
-		static Player enter(int world, int deck_ix0)
-		{
-			Play.boot();
-			Game.setNextSection(Game.m_section_in_game, SectionInGame.encodeEnterCode(world, deck_ix0, false));
-			Play.run("1", "1 Cross", "1");
-			Assert.Equal(SectionInGame.Mode.ModePlaying, SectionInGame.m_game_mode);
-			return Player.m_players[0];
-		}
-
 		// frames with the buttons held, the alien kept where it was put
 		static void hold(Alien alien, int wx, int wy, int frames, string buttons)
 		{
@@ -32,7 +22,7 @@ namespace AlienBreed.Tests
 		public void aShotKillsAnAlienInItsPathAndTheKillCounts()
 		{
 			// ab01: the player starts at (136,264) in a corridor open 120 px to the left
-			Player player = enter(0, 0);
+			Player player = Play.enterDeck(0, 0);
 			Alien alien = new Alien(Alien.Alien_Type.Type_Normal, 56, 264, false);
 			hold(alien, 56, 264, 60, "Square");
 			Play.run("30");
@@ -50,7 +40,7 @@ namespace AlienBreed.Tests
 		public void aShotStopsAtAWall()
 		{
 			// ab01: a room above the start corridor, behind the wall of row 9 (y 144..160) and in the bullet's range
-			Player player = enter(0, 0);
+			Player player = Play.enterDeck(0, 0);
 			Alien alien = new Alien(Alien.Alien_Type.Type_Normal, 136, 120, false);
 			hold(alien, 136, 120, 60, "Triangle");
 
@@ -63,7 +53,7 @@ namespace AlienBreed.Tests
 		public void shotsOpenADoorAfterItsHits()
 		{
 			// ab02: the key door of row 13 (x 16..48, y 208) is right above the start (32,264)
-			Player player = enter(0, 1);
+			Player player = Play.enterDeck(0, 1);
 			Door door = Array.Find(Door.m_doors, d => d != null && d.m_type == Door.Door_Type.Type_Horizontal);
 			Assert.Equal(208, door.m_wy);
 			int hits = door.m_health / 4;
@@ -85,7 +75,7 @@ namespace AlienBreed.Tests
 		public void aShotSetsAFireDoorSwitch()
 		{
 			// abse03: the first of three fire-door switches is in the corridor, 64 px right of the start (32,264)
-			enter(1, 2);
+			Play.enterDeck(1, 2);
 			TriggerObj fire_door = TriggerObj.findNearestTrigger("short_fire_door", 96, 208, 1);
 			Assert.Equal(0, Game.m_tilemap.getTileCollisionData(96, 208) & 15);
 
@@ -100,7 +90,7 @@ namespace AlienBreed.Tests
 		[Fact]
 		public void eachWeaponFiresAtItsOwnRate()
 		{
-			Player player = enter(0, 0);
+			Player player = Play.enterDeck(0, 0);
 			Player.Inventory inventory = player.m_inventory;
 			inventory.m_available_weapons = (1 << 13) - 1;	// all bought in the shop
 			FieldInfo fire_delay = typeof(Player).GetField("m_fire_delay", BindingFlags.NonPublic | BindingFlags.Instance);
@@ -131,7 +121,7 @@ namespace AlienBreed.Tests
 		[Fact]
 		public void aMuzzleFlareAndAnExplosionRemoveThemselvesWhenPlayed()
 		{
-			enter(0, 0);
+			Play.enterDeck(0, 0);
 			Explosion flare = new Explosion(Explosion.Explosion_Type.Type_MuzzleFlare, 136, 264, 3072);
 			Explosion blast = new Explosion(Explosion.Explosion_Type.Type_BigExplosion, 200, 264, 0);
 
