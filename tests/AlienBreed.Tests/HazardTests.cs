@@ -11,13 +11,6 @@ namespace AlienBreed.Tests
 			return Player.m_inventories[0];
 		}
 
-		static int playerX()
-		{
-			int x = 0, y = 0;
-			Player.m_players[0].getCentre(ref x, ref y);
-			return x;
-		}
-
 		[Fact]
 		public void aHarmTileHurtsAndAKillTileCostsALife()
 		{
@@ -38,11 +31,11 @@ namespace AlienBreed.Tests
 			// abse01: a laser door across the corridor at x 416-432; its tip shows on the way
 			Play.enterDeck(1, 0);
 			Play.run("210 Right", "1 Cross", "100 Right");
-			Assert.True(playerX() > 432);
+			Assert.True(Play.playerX() > 432);
 
-			int x = playerX();
+			int x = Play.playerX();
 			Play.run("60 Left");
-			Assert.True(playerX() > 432 && playerX() < x);
+			Assert.True(Play.playerX() > 432 && Play.playerX() < x);
 			Play.run("150");
 			Assert.Equal(3, inv().m_lives);
 		}

@@ -24,13 +24,6 @@ namespace AlienBreed.Tests
 			Assert.Same(pauseMenu(), shown());
 		}
 
-		static int playerX()
-		{
-			int x = 0, y = 0;
-			Player.m_players[0].getCentre(ref x, ref y);
-			return x;
-		}
-
 		[Fact]
 		public void startPausesAndStartOrBackResumes()
 		{
@@ -88,7 +81,7 @@ namespace AlienBreed.Tests
 			Play.toMainMenu();
 			Play.intoDeck1();
 			Play.run("40 Right");
-			int x = playerX();
+			int x = Play.playerX();
 			pause();
 			Play.run(Play.tap(480, 429), "30");
 			Assert.IsType<SectionNewLevelSelect>(Play.section());
@@ -104,7 +97,7 @@ namespace AlienBreed.Tests
 
 			Play.run(Play.tap(650, 450), "30", Play.tap(480, 272), "90", Play.tap(480, 272), "90");
 			Assert.Equal(SectionInGame.Mode.ModePlaying, SectionInGame.m_game_mode);
-			Assert.Equal(x, playerX());
+			Assert.Equal(x, Play.playerX());
 		}
 
 		[Fact]
@@ -112,13 +105,13 @@ namespace AlienBreed.Tests
 		{
 			Play.toMainMenu();
 			Play.intoDeck1();
-			int x = playerX();
+			int x = Play.playerX();
 			Play.run("40 Right");
 			pause();
 			Play.run(Play.tap(480, 429), "30", Play.tap(480, 134), "10");
 			Play.run(Play.tap(650, 385), "30", Play.tap(480, 272), "90", Play.tap(480, 272), "90");
 			Assert.Equal(SectionInGame.Mode.ModePlaying, SectionInGame.m_game_mode);
-			Assert.Equal(x, playerX());
+			Assert.Equal(x, Play.playerX());
 		}
 	}
 }

@@ -111,6 +111,14 @@ namespace AlienBreed.Tests
 			return Player.m_players[0];
 		}
 
+		// the player's centre, x
+		public static int playerX()
+		{
+			int x = 0, y = 0;
+			Player.m_players[0].getCentre(ref x, ref y);
+			return x;
+		}
+
 		// boots through the legal screens to the main menu
 		public static void toMainMenu()
 		{
