@@ -219,7 +219,7 @@ namespace AlienBreed
 
 		static public float[] m_alien_speeds = new float[]
 		{
-			70.0f, 140.0f, 70.0f, 140.0f, 70.0f
+			70.0f, 140.0f, 70.0f, 140.0f, 70.0f, 140.0f, 70.0f, 70.0f
 		};
 
 		static public float[] x_offs = new float[]

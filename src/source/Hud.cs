@@ -733,7 +733,7 @@ namespace AlienBreed
                 {
 
                     flt = m_flash_time * 3f;
-                    int flt_time = (int)m_flash_time;
+                    int flt_time = (int)flt;
 
                     float flt_prog = flt - (float)flt_time;
 

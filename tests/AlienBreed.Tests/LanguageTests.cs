@@ -1,4 +1,6 @@
 using System;
+using System.Globalization;
+using System.IO;
 using AlienBreed;
 using Xunit;
 
@@ -22,6 +24,29 @@ namespace AlienBreed.Tests
 			finally
 			{
 				Environment.SetEnvironmentVariable("LANG", null);
+			}
+		}
+
+		[Fact]
+		public void theConfigsDecimalsReadTheSameWhereACommaIsTheDecimalPoint()
+		{
+			CultureInfo comma = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+			comma.NumberFormat.NumberDecimalSeparator = ",";
+			comma.NumberFormat.NumberGroupSeparator = ".";
+			string cfg = "Application/xml/gamecfg.xml", shipped = File.ReadAllText(cfg);
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			try
+			{
+				File.WriteAllText(cfg, "<game_configuration><config_group name=\"classic\"><configuration name=\"\"><setting name=\"hit_pause_time\" value=\"0.25\"/></configuration></config_group></game_configuration>");
+				CultureInfo.CurrentCulture = comma;
+				GameInfo.reloadConfiguration();
+				Assert.Equal(0.25f, GameInfo.getConfig("classic", "", "").m_hit_pause_time);
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
+				File.WriteAllText(cfg, shipped);
+				GameInfo.reloadConfiguration();
 			}
 		}
 	}

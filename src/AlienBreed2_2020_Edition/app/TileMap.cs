@@ -511,7 +511,7 @@ namespace AlienBreed {
 												tile_info.m_animtype = AnimManager.AnimType.Anim_PingPong;
 											}
 										} else if (key=="animrate") {
-											tile_info.m_animrate = float.Parse(val);
+											tile_info.m_animrate = float.Parse(val, System.Globalization.CultureInfo.InvariantCulture);
 									    } else {
 										  Game.m_world_info.parseProperty(ref tile_info,key,val);
 									    }

@@ -175,8 +175,7 @@ namespace AlienBreed
 				// end game
 				SectionInGame.setLevelComplete();
 			}
-		
-			if ( Countdown.isFinished() == true )
+			else if ( Countdown.isFinished() == true )
 			{
 				SectionInGame.setLevelDestroyed();
 			}

@@ -50,6 +50,7 @@ namespace AlienBreed
 			m_pickups[0] = null;
 			Array.Resize(ref m_pickups, 1);
 			m_pickups_c = 0;
+			m_collect_count = 0;
 			for (int i = 0; i != 8; ++i)
 			{
 				m_popups[i].m_life = 0.0f;
@@ -273,6 +274,7 @@ namespace AlienBreed
 					{
 						Game.m_tilemap.writeTileByTileCoords(Game.m_world_info.m_base_layer, p.m_wx/16, p.m_wy/16, (ushort)m_rep_tile);
 						p.m_collected = true;
+						m_collect_count++;
 					}
 				}
 				

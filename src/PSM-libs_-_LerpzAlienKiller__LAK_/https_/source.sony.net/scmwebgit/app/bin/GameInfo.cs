@@ -241,15 +241,15 @@ namespace AlienBreed
 											}
 											else if (name == "hit_pause_time")
 											{
-												gc.m_hit_pause_time = float.Parse(val);
+												gc.m_hit_pause_time = float.Parse(val, System.Globalization.CultureInfo.InvariantCulture);
 											}
 											else if (name == "safe_time")
 											{
-												gc.m_safe_time = float.Parse(val);
+												gc.m_safe_time = float.Parse(val, System.Globalization.CultureInfo.InvariantCulture);
 											}
 											else if (name == "dead_safe_time")
 											{
-												gc.m_dead_safe_time = float.Parse(val);
+												gc.m_dead_safe_time = float.Parse(val, System.Globalization.CultureInfo.InvariantCulture);
 											}
 											else if (name == "rounds_per_clip")
 											{
@@ -331,8 +331,8 @@ namespace AlienBreed
 											{
 												gc.m_weapon_damages[i] = int.Parse(wepdamage);
 												gc.m_weapon_speeds[i] = int.Parse(wepspeed);
-												gc.m_weapon_lifes[i] = float.Parse(weplife);
-												gc.m_weapon_fire_rates[i] = float.Parse(weprate);
+												gc.m_weapon_lifes[i] = float.Parse(weplife, System.Globalization.CultureInfo.InvariantCulture);
+												gc.m_weapon_fire_rates[i] = float.Parse(weprate, System.Globalization.CultureInfo.InvariantCulture);
 											}
 											else
 											{
