@@ -522,7 +522,10 @@ namespace AlienBreed {
 			if (m_rndr_bmp==null)
 				return;
 				
-			Sprites.AddSprite(m_rndr_bmp, m_rndr_dst.left, m_rndr_dst.top, m_rndr_dst.right - m_rndr_dst.left, m_rndr_dst.bottom - m_rndr_dst.top, m_rndr_src.left / 65536.0f, m_rndr_src.top / 65536.0f, (m_rndr_src.right - m_rndr_src.left) / 65536.0f, (m_rndr_src.bottom - m_rndr_src.top) / 65536.0f);
+			// UV frames are 16.16 fractions of the texture, other sources are pixels of the bitmap
+			float su = m_src_is_uv ? 65536.0f : m_rndr_bmp.Width;
+			float sv = m_src_is_uv ? 65536.0f : m_rndr_bmp.Height;
+			Sprites.AddSprite(m_rndr_bmp, m_rndr_dst.left, m_rndr_dst.top, m_rndr_dst.right - m_rndr_dst.left, m_rndr_dst.bottom - m_rndr_dst.top, m_rndr_src.left / su, m_rndr_src.top / sv, (m_rndr_src.right - m_rndr_src.left) / su, (m_rndr_src.bottom - m_rndr_src.top) / sv);
 		}
 
 		// Blit appropriate animation frame to the back buffer

@@ -159,7 +159,9 @@ namespace AlienBreed {
 						}
 
 					} else {
-						txt_pos++;
+						if (broken[txt_pos]!='%')
+							newtxt[newtxt_pos++] = '%';
+						newtxt[newtxt_pos++] = broken[txt_pos++];
 					}
 					percent = false;
 				} else {

@@ -95,7 +95,7 @@ namespace AlienBreed
 
                     float fps = 1.0f;
                     if (str_fps != null)
-                        fps = float.Parse(str_fps);
+                        fps = float.Parse(str_fps, System.Globalization.CultureInfo.InvariantCulture);
 
                     Anim anim = new Anim(anim_name, getAnimType(str_type), edit_collision, fps);
                     if (m_c_anims + 1 >= m_anims.GetLength(0))
@@ -196,7 +196,7 @@ namespace AlienBreed
 
         public static Anim findAnim(string name)
         {
-            for (int i = 0; i < m_anims.GetLength(0); i++)
+            for (int i = 0; i < m_c_anims; i++)
             {
                 if (m_anims[i].m_name == name)
                     return m_anims[i];
@@ -222,6 +222,8 @@ namespace AlienBreed
                 return null;
             Anim anim = findAnim(anim_name);
             TileLayer layer = tile_map.getTileLayerByName(layer_name);
+            if (layer == null)
+                return null;
 
             if (anim == null)
             {
@@ -472,7 +474,7 @@ namespace AlienBreed
                                 else if (m_dir <= -1)
                                 {
                                     m_frame_ix--;
-                                    if (m_frame_ix <= 0)
+                                    if (m_frame_ix < 0)
                                     {
                                         m_frame_ix = m_anim.m_frame_cnt - 1;
                                     }
@@ -584,7 +586,7 @@ namespace AlienBreed
 
             int first_gid = ts.m_first_gid;
 
-            for (int i = 0; i < m_frames.GetLength(0); i++)
+            for (int i = 0; i < m_c_frames; i++)
             {
                 AnimFrame frame = m_frames[i];
 
@@ -603,7 +605,7 @@ namespace AlienBreed
 
         public static void process(float frametime)
         {
-            for (int i = 0; i < m_anim_insts.GetLength(0); i++)
+            for (int i = 0; i < m_c_anim_insts; i++)
             {
                 m_anim_insts[i].process(frametime);
             }

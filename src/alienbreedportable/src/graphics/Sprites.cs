@@ -110,6 +110,18 @@ namespace AlienBreed
 		
 		}
 		
+		// A full buffer draws what it holds and starts again from its first quad, in the same alpha mode
+		private static void FlushFull(Texture2D tex)
+		{
+			if(m_curquad == m_numquads)
+			{
+				bool alphamode = m_alphamode;
+				EndSprites();
+				SetAlphaMode(alphamode);
+				Flush(tex,false);
+			}
+		}
+		
 		public static void SetRot(int rot)
 		{
 			m_rot = (ushort)(rot & 4095);
@@ -399,6 +411,8 @@ namespace AlienBreed
 		
 		public static void AddSprite16(Texture2D Texture, int x,int y, float u=0.5f,float v=0.5f, float us=0.0f, float vs=0.0f)
 		{
+			if(vertexBuffer == null)
+				initialize();
 
 			if(Texture==null)
 				Texture = m_white_texture;
@@ -411,6 +425,7 @@ namespace AlienBreed
 			tta = AppMain.gettime();
 			
 			Flush(Texture,false);
+			FlushFull(Texture);
 			
 			// Populate Geometry
 			m_vertices[(m_curquad*12)]    = m_vertices[3+(m_curquad*12)] = x;
@@ -439,10 +454,14 @@ namespace AlienBreed
 		
 		public static void AddSprite(Texture2D Texture, int x,int y,int w,int h, float u=0.5f,float v=0.5f, float us=0.0f, float vs=0.0f)
 		{
+			if(vertexBuffer == null)
+				initialize();
+
 			if(Texture==null)
 				Texture = m_white_texture;
 
 			Flush(Texture,false);
+			FlushFull(Texture);
 			
 			// Populate Geometry
 			

@@ -668,7 +668,7 @@ namespace AlienBreed
 
 					if(len > space)
 					{
-						lastletend = letstart;
+						lastletend = (letstart != 0) ? letstart : 1;
 						len = stlen;
 						break;
 					}
