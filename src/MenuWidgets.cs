@@ -329,7 +329,10 @@ namespace AlienBreed
 
 			for ( int i = 0; i < ix; i++ )
 			{
-				new_top += m_list_items[i].getHeight();
+				if ( m_list_items[i].m_visible )
+				{
+					new_top += m_list_items[i].getHeight();
+				}
 			}
 
 			setScrollPos( new_top );

@@ -20,7 +20,7 @@ namespace AlienBreed
 		{
 			"cr_lead_programmer_title",
 			"cr_producer_title",
-			"crmproducer_title",
+			"cr_mproducer_title",
 			"cr_design_manager_title",
 			"cr_lead_designer_title",
 			"cr_level_design_title",

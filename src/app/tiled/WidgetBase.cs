@@ -94,6 +94,8 @@ namespace AlienBreed
 			w_added.m_parent = m_parent;
 			w_added.m_next = m_next;
 			w_added.m_prev = this;
+			if (m_next != null)
+				m_next.m_prev = w_added;
 			m_next = w_added;
 
 			return w_added;
@@ -105,6 +107,8 @@ namespace AlienBreed
 			w_added.m_parent = m_parent;
 			w_added.m_prev = m_prev;
 			w_added.m_next = this;
+			if (m_prev != null)
+				m_prev.m_next = w_added;
 			m_prev = w_added;
 
 			if (m_parent != null && m_parent.m_child == this)
@@ -118,6 +122,7 @@ namespace AlienBreed
 			w_added.remove();
 
 			w_added.m_parent = this;
+			w_added.m_prev = null;
 			w_added.m_next = m_child;
 			m_child = w_added;
 
@@ -146,6 +151,7 @@ namespace AlienBreed
 			w_added.m_parent = this;
 
 			w_added.m_prev = last;
+			w_added.m_next = null;
 
 			if (last != null)
 			{
@@ -363,7 +369,12 @@ namespace AlienBreed
 				}
 			}
 			else
-				m_screen_clip_rect = m_screen_rect;
+			{
+				m_screen_clip_rect.left = m_screen_rect.left;
+				m_screen_clip_rect.top = m_screen_rect.top;
+				m_screen_clip_rect.right = m_screen_rect.right;
+				m_screen_clip_rect.bottom = m_screen_rect.bottom;
+			}
 
 			WidgetBase child = m_child;
 			if (child != null)
