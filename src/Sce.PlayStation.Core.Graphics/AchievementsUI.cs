@@ -28,7 +28,7 @@ namespace AlienBreed
 			Texture2D m_bitmap;
 			float     m_rotation;
 
-			public BusyWidget(int x, int y, int w, int h)
+			public BusyWidget(int x, int y, int w, int h) : base(x, y, w, h)
 			{
 				m_bitmap = Game.m_icons_txtr;
 			    m_rotation = 0f;

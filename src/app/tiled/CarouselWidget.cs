@@ -92,7 +92,7 @@ namespace AlienBreed
 			if (m_top < 0)
 				m_top = 0;
 
-			selected_item = getScrollItem();
+			selected_item = null;
 
 			centre_x = m_x + m_w / 2;
 			start_x = centre_x;
@@ -129,6 +129,8 @@ namespace AlienBreed
 				button.m_x = start_x - w / 2;
 				button.m_scale = scale;
 				button.m_base_colour = (uint)(opacity * 255.0f);
+				if (selected_item == null && button.m_visible && delta_x * 2 <= m_spacing)
+					selected_item = button;
 				if (button == selected_item)
 					button.m_base_colour |= m_selected_colour;
 				else
@@ -257,7 +259,7 @@ namespace AlienBreed
 
             if ((Controller.getDebouncedButtons() & GamePadButtons.Left) != 0)
                 m_vel = -320.0f;
-            if ((Controller.getDebouncedButtons() & GamePadButtons.Up) != 0)
+            if ((Controller.getDebouncedButtons() & GamePadButtons.Right) != 0)
 				m_vel = 320.0f;
 
 			if (m_touched)

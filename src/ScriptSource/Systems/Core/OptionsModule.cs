@@ -270,14 +270,12 @@ namespace AlienBreed
             // Base class = ButtonWidget will handle if its within bounds, so:
             public override bool onDown(int touch_x, int touch_y)
             {
-                base.onDown(touch_x, touch_y);
                 m_dragged = false;
-                return m_parent.onDown(touch_x, touch_y);
+                return base.onDown(touch_x, touch_y);
             }
 
             public override bool onUp()
             {
-                m_parent.onUp();
                 base.onUp();
 
                 if (m_dragged == false)
