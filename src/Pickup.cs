@@ -178,7 +178,7 @@ namespace AlienBreed
 			m_rep_tile = rep_tile;
 		}
 		
-		public static int addd(PickupType pickup_type, int wx, int wy)
+		public static int addPickup(PickupType pickup_type, int wx, int wy)
 		{
 			Pickup p = new Pickup(pickup_type, wx, wy);
 

@@ -284,32 +284,32 @@ namespace AlienBreed
                             case TileInfo.TileTypes.Type_Pickup_Replacement:        // already parsed and added to Pickup object, so now just writeback the tile ID.
                                 break;
                             case TileInfo.TileTypes.Type_Pickup_Life:           // create a pickup object, and re-write the actual tile back as a NULL.
-                                Pickup.addd(Pickup.PickupType.Type_Life,c*tile_width,r*tile_height);  
+                                Pickup.addPickup(Pickup.PickupType.Type_Life,c*tile_width,r*tile_height);  
                                 TutorialMgr.addTriggerByTypeID((int)tile_info.m_type, (c-1)*tile_width, (r-1)*tile_height, 3*tile_width, 3*tile_height);
                             break;
 
                             case TileInfo.TileTypes.Type_Pickup_FirstAid:       // first aid pickup.
-                                Pickup.addd(Pickup.PickupType.Type_FirstAid,c*tile_width,r*tile_height);
+                                Pickup.addPickup(Pickup.PickupType.Type_FirstAid,c*tile_width,r*tile_height);
                                 TutorialMgr.addTriggerByTypeID((int)tile_info.m_type, (c - 1) * tile_width, (r - 1) * tile_height, 3 * tile_width, 3 * tile_height);
                             break;
 
                             case TileInfo.TileTypes.Type_Pickup_Key:            // key for opening doors 
-                                Pickup.addd(Pickup.PickupType.Type_Key,c*tile_width,r*tile_height);
+                                Pickup.addPickup(Pickup.PickupType.Type_Key,c*tile_width,r*tile_height);
                                 TutorialMgr.addTriggerByTypeID((int)tile_info.m_type, (c - 1) * tile_width, (r - 1) * tile_height, 3 * tile_width, 3 * tile_height);
                             break;
 
                             case TileInfo.TileTypes.Type_Pickup_Clip:  
-                                Pickup.addd(Pickup.PickupType.Type_Clip, c * tile_width,r*tile_height);
+                                Pickup.addPickup(Pickup.PickupType.Type_Clip, c * tile_width,r*tile_height);
                                 TutorialMgr.addTriggerByTypeID((int)tile_info.m_type, (c - 1) * tile_width, (r - 1) * tile_height, 3 * tile_width, 3 * tile_height);
                             break;
 
                             case TileInfo.TileTypes.Type_Pickup_100C:           // small amount of cash.
-                                Pickup.addd(Pickup.PickupType.Type_100C,c*tile_width,r*tile_height);
+                                Pickup.addPickup(Pickup.PickupType.Type_100C,c*tile_width,r*tile_height);
                                 TutorialMgr.addTriggerByTypeID((int)tile_info.m_type, (c - 1) * tile_width, (r - 1) * tile_height, 3 * tile_width, 3 * tile_height);
                             break;
 
                             case TileInfo.TileTypes.Type_Pickup_1000C:          // medum amount of cash.
-                                Pickup.addd(Pickup.PickupType.Type_1000C,c*tile_width,r*tile_height);
+                                Pickup.addPickup(Pickup.PickupType.Type_1000C,c*tile_width,r*tile_height);
                                 TutorialMgr.addTriggerByTypeID((int)tile_info.m_type, (c - 1) * tile_width, (r - 1) * tile_height, 3 * tile_width, 3 * tile_height);
                             break;
                             
