@@ -66,12 +66,12 @@ namespace AlienBreed
 					m_popups[i] = new Popup();
 				}
 				
-				m_type_text[1] = TranslationMgr.get("pickup_popup_life");
-				m_type_text[2] = TranslationMgr.get("pickup_popup_firstaid");
-				m_type_text[4] = TranslationMgr.get("pickup_popup_clip");
-				m_type_text[3] = TranslationMgr.get("pickup_popup_key");
-				m_type_text[5] = TranslationMgr.get("pickup_popup_100c");
-				m_type_text[6] = TranslationMgr.get("pickup_popup_1000c");
+				m_type_text[(int)PickupType.Type_Life] = TranslationMgr.get("pickup_popup_life");
+				m_type_text[(int)PickupType.Type_FirstAid] = TranslationMgr.get("pickup_popup_firstaid");
+				m_type_text[(int)PickupType.Type_Clip] = TranslationMgr.get("pickup_popup_clip");
+				m_type_text[(int)PickupType.Type_Key] = TranslationMgr.get("pickup_popup_key");
+				m_type_text[(int)PickupType.Type_100C] = TranslationMgr.get("pickup_popup_100c");
+				m_type_text[(int)PickupType.Type_1000C] = TranslationMgr.get("pickup_popup_1000c");
 				reset();
 				m_initialised = true;
 			}
