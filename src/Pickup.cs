@@ -149,7 +149,7 @@ namespace AlienBreed
 			
 			int scale = 4;
 			
-			bool colorrr = false;
+			bool coloured = false;
 			for (int i = 0; i != 8; ++i)
 			{
 				Popup p = m_popups[i];
@@ -161,13 +161,13 @@ namespace AlienBreed
 						alpha = 255;
 					}
 					Sprites.SetColorF(0xA8F89E00 + alpha);
-					colorrr = true;
+					coloured = true;
 					
 					fnt.print2(p.m_wx, p.m_wy, scale, scale, p.m_text);
 				}
 			}
 			
-			if (colorrr)
+			if (coloured)
 			{
 				Sprites.SetColorF(0xFFFFFFFF);
 			}
