@@ -459,19 +459,19 @@ namespace AlienBreed
 			if(dx > 0)
 			{
 				// cast right side -- need to check 2 trys of it		
-				if((Game.m_tilemap.getTileCollisionData(((x1>>16) +32), (y >> 16)) & 4) != 0) h0 = 1;
-				if((Game.m_tilemap.getTileCollisionData(((x1>>16) +32), ((y >> 16) + 16)) & 4) != 0) h1 = 2;
+				if((Game.m_tilemap.getTileCollisionData(((x1>>16) +32), (y >> 16)) & (int)TileMap.TileMask.TileMask_RightWall) != 0) h0 = 1;
+				if((Game.m_tilemap.getTileCollisionData(((x1>>16) +32), ((y >> 16) + 16)) & (int)TileMap.TileMask.TileMask_RightWall) != 0) h1 = 2;
 
                 if (((y >> 16) & 0xf) != 0)
                 {
                     if (h1 != 0)
                     {
-                        if ((Game.m_tilemap.getTileCollisionData(((x1>>16) + 32), ((y >> 16) + 32)) & 4) != 0) h2 = 4;
+                        if ((Game.m_tilemap.getTileCollisionData(((x1>>16) + 32), ((y >> 16) + 32)) & (int)TileMap.TileMask.TileMask_RightWall) != 0) h2 = 4;
                     }else{
                         // clear the corners around the point of impact
                         h0 = 0;
-                        if((Game.m_tilemap.getTileCollisionData(((x1>>16) + 32), (y >> 16)) & 0x6) == 0x6) h0 = 1;
-                        if((Game.m_tilemap.getTileCollisionData(((x1>>16) + 32), ((y >> 16) + 32)) & 0x5) == 0x5) h2 = 4;
+                        if((Game.m_tilemap.getTileCollisionData(((x1>>16) + 32), (y >> 16)) & (int)WorldInfo.DirectionCode.UPRIGHT_CODE) == (int)WorldInfo.DirectionCode.UPRIGHT_CODE) h0 = 1;
+                        if((Game.m_tilemap.getTileCollisionData(((x1>>16) + 32), ((y >> 16) + 32)) & (int)WorldInfo.DirectionCode.DOWNRIGHT_CODE) == (int)WorldInfo.DirectionCode.DOWNRIGHT_CODE) h2 = 4;
                     }
                 }
 
@@ -497,19 +497,19 @@ namespace AlienBreed
 				// cast left side -- need to check 2 trys of it		
 				if(col0 != col1)
 				{
-	                if ((Game.m_tilemap.getTileCollisionData((x1 >> 16), (y >> 16)) & 8) != 0) h0 = 1;
-	                if ((Game.m_tilemap.getTileCollisionData((x1 >> 16), ((y >> 16) + 16)) & 8) != 0) h1 = 2;
+	                if ((Game.m_tilemap.getTileCollisionData((x1 >> 16), (y >> 16)) & (int)TileMap.TileMask.TileMask_LeftWall) != 0) h0 = 1;
+	                if ((Game.m_tilemap.getTileCollisionData((x1 >> 16), ((y >> 16) + 16)) & (int)TileMap.TileMask.TileMask_LeftWall) != 0) h1 = 2;
 
 	                if (((y >> 16) & 0xf) != 0)
 	                {
 	                    if (h1 != 0)
 	                    {
-	                        if ((Game.m_tilemap.getTileCollisionData((x1 >> 16), ((y >> 16) + 32)) & 8) != 0) h2 = 4;
+	                        if ((Game.m_tilemap.getTileCollisionData((x1 >> 16), ((y >> 16) + 32)) & (int)TileMap.TileMask.TileMask_LeftWall) != 0) h2 = 4;
 	                    }else{
 	                        // clear the corners around the point of impact
 	                        h0 = 0;
-	                        if ((Game.m_tilemap.getTileCollisionData((x1 >> 16), (y >> 16)) & 0xa) == 0xa) h0 = 1;
-	                        if ((Game.m_tilemap.getTileCollisionData((x1 >> 16), ((y >> 16) + 32)) & 0x9) == 0x9) h2 = 4;
+	                        if ((Game.m_tilemap.getTileCollisionData((x1 >> 16), (y >> 16)) & (int)WorldInfo.DirectionCode.UPLEFT_CODE) == (int)WorldInfo.DirectionCode.UPLEFT_CODE) h0 = 1;
+	                        if ((Game.m_tilemap.getTileCollisionData((x1 >> 16), ((y >> 16) + 32)) & (int)WorldInfo.DirectionCode.DOWNLEFT_CODE) == (int)WorldInfo.DirectionCode.DOWNLEFT_CODE) h2 = 4;
 	                    }
 
 	                }
@@ -559,19 +559,19 @@ namespace AlienBreed
 			if(dy > 0)
 			{
 				// cast bottom side -- need to check 2 trys of it		
-                if ((Game.m_tilemap.getTileCollisionData((x >> 16), ((y1 >> 16) + 32)) & 1) != 0) h0 = 1;
-                if ((Game.m_tilemap.getTileCollisionData(((x >> 16) + 16), ((y1 >> 16) + 32)) & 1) != 0) h1 = 2;
+                if ((Game.m_tilemap.getTileCollisionData((x >> 16), ((y1 >> 16) + 32)) & (int)TileMap.TileMask.TileMask_Ceiling) != 0) h0 = 1;
+                if ((Game.m_tilemap.getTileCollisionData(((x >> 16) + 16), ((y1 >> 16) + 32)) & (int)TileMap.TileMask.TileMask_Ceiling) != 0) h1 = 2;
 
                 if (((x >> 16) & 0xf) != 0)
                 {
                     if (h1 != 0)
                     {
-                        if ((Game.m_tilemap.getTileCollisionData(((x >> 16) + 32), ((y1 >> 16) + 32)) & 1) != 0) h2 = 4;
+                        if ((Game.m_tilemap.getTileCollisionData(((x >> 16) + 32), ((y1 >> 16) + 32)) & (int)TileMap.TileMask.TileMask_Ceiling) != 0) h2 = 4;
                     }else{
                         // clear the corners around the point of impact
                         h0 = 0;
-                        if ((Game.m_tilemap.getTileCollisionData((x >> 16), ((y1 >> 16) + 32)) & 0x9) == 0x9) h0 = 1;
-                        if ((Game.m_tilemap.getTileCollisionData(((x >> 16) + 32), ((y1 >> 16) + 32)) & 0x5) == 0x5) h2 = 4;
+                        if ((Game.m_tilemap.getTileCollisionData((x >> 16), ((y1 >> 16) + 32)) & (int)WorldInfo.DirectionCode.DOWNLEFT_CODE) == (int)WorldInfo.DirectionCode.DOWNLEFT_CODE) h0 = 1;
+                        if ((Game.m_tilemap.getTileCollisionData(((x >> 16) + 32), ((y1 >> 16) + 32)) & (int)WorldInfo.DirectionCode.DOWNRIGHT_CODE) == (int)WorldInfo.DirectionCode.DOWNRIGHT_CODE) h2 = 4;
                     }
 
                 }
@@ -598,19 +598,19 @@ namespace AlienBreed
 				// cast top side -- need to check 2 trys of it		
 				if(row0 != row1)
 				{
-                	if ((Game.m_tilemap.getTileCollisionData((x >> 16), (y1 >> 16)) & 2) != 0) h0 = 1;
-                	if ((Game.m_tilemap.getTileCollisionData(((x >> 16) + 16), (y1 >> 16)) & 2) != 0) h1 = 2;
+                	if ((Game.m_tilemap.getTileCollisionData((x >> 16), (y1 >> 16)) & (int)TileMap.TileMask.TileMask_Floor) != 0) h0 = 1;
+                	if ((Game.m_tilemap.getTileCollisionData(((x >> 16) + 16), (y1 >> 16)) & (int)TileMap.TileMask.TileMask_Floor) != 0) h1 = 2;
 
                 	if (((x >> 16) & 0xf) != 0)
                 	{
                     	if (h1 != 0)
                     	{
-                        	if ((Game.m_tilemap.getTileCollisionData(((x >> 16) + 32), (y1 >> 16)) & 2) != 0) h2 = 4;
+                        	if ((Game.m_tilemap.getTileCollisionData(((x >> 16) + 32), (y1 >> 16)) & (int)TileMap.TileMask.TileMask_Floor) != 0) h2 = 4;
                     	}else{
                         	// clear the corners around the point of impact
                         	h0 = 0;
-                        	if ((Game.m_tilemap.getTileCollisionData((x >> 16), (y1 >> 16)) & 0xa) == 0xa) h0 = 1;
-                        	if ((Game.m_tilemap.getTileCollisionData(((x >> 16) + 32), (y1 >> 16)) & 0x6) == 0x6) h2 = 4;
+                        	if ((Game.m_tilemap.getTileCollisionData((x >> 16), (y1 >> 16)) & (int)WorldInfo.DirectionCode.UPLEFT_CODE) == (int)WorldInfo.DirectionCode.UPLEFT_CODE) h0 = 1;
+                        	if ((Game.m_tilemap.getTileCollisionData(((x >> 16) + 32), (y1 >> 16)) & (int)WorldInfo.DirectionCode.UPRIGHT_CODE) == (int)WorldInfo.DirectionCode.UPRIGHT_CODE) h2 = 4;
                     	}
                 	}
 
