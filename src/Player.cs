@@ -886,45 +886,45 @@ namespace AlienBreed
 			int rstick_x = Controller.getRightX();
 
 			// movement buttons
-            if (((int)Controller.getButtons() & 15) != 0)
+            if ((Controller.getButtons() & (GamePadButtons.Left | GamePadButtons.Up | GamePadButtons.Right | GamePadButtons.Down)) != 0)
             {
                 stick_x = stick_y = 0;
             }
-            if (((int)Controller.getButtons() & 2) != 0)
+            if ((Controller.getButtons() & GamePadButtons.Up) != 0)
 			{
 				stick_y = -4608;
 			}
-            if (((int)Controller.getButtons() & 8) != 0)
+            if ((Controller.getButtons() & GamePadButtons.Down) != 0)
 			{
 				stick_y = 4608;
 			}
-            if (((int)Controller.getButtons() & 1) != 0)
+            if ((Controller.getButtons() & GamePadButtons.Left) != 0)
 			{
 				stick_x = -4608;
 			}
-            if ((((int)Controller.getButtons()) & 4) != 0)
+            if ((Controller.getButtons() & GamePadButtons.Right) != 0)
 			{
 				stick_x = 4608;
 			}
 			
 			// fire buttons
-            if (((int)Controller.getButtons() & 240) != 0)
+            if ((Controller.getButtons() & (GamePadButtons.Square | GamePadButtons.Triangle | GamePadButtons.Circle | GamePadButtons.Cross)) != 0)
             {
                 rstick_x = rstick_y = 0;
             }
-            if (((int)Controller.getButtons() & 32) != 0)
+            if ((Controller.getButtons() & GamePadButtons.Triangle) != 0)
 			{
 				rstick_y = -4608;
 			}
-            if (((int)Controller.getButtons() & 128) != 0)
+            if ((Controller.getButtons() & GamePadButtons.Cross) != 0)
 			{
 				rstick_y = 4608;
 			}
-            if (((int)Controller.getButtons() & 16) != 0)
+            if ((Controller.getButtons() & GamePadButtons.Square) != 0)
 			{
 				rstick_x = -4608;
 			}
-            if (((int)Controller.getButtons() & 64) != 0)
+            if ((Controller.getButtons() & GamePadButtons.Circle) != 0)
 			{
 				rstick_x = 4608;
 			}
@@ -948,7 +948,7 @@ namespace AlienBreed
 			}
 
 			// for now just switch weapon	
-			if(((int)Controller.getDebouncedButtons() & 1536) != 0)
+			if((Controller.getDebouncedButtons() & (GamePadButtons.Select | GamePadButtons.L)) != 0)
 			{
 				nextWeapon();
 				Hud.NewWeaponSelected();
