@@ -837,7 +837,7 @@ namespace AlienBreed
 					m_curr_anim = m_dead_anim;
 				}
 
-				m_curr_dir = ((1 << 12) - 1) & (m_curr_dir + (int)(timestep*4096.0f));
+				m_curr_dir = (VelDirs - 1) & (m_curr_dir + (int)(timestep*VelDirs));
 				m_irot = m_curr_dir;
 				
 				return;
