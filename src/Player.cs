@@ -181,9 +181,8 @@ namespace AlienBreed
 				
 				int classic_bonus = ((SaveMgr.isRetroMode())?(Game.getConfig().m_classic_bonus):0);
 	            int score1 = normalscore + smallscore + bossscore;
-	            int score2 = score1 + bonus + classic_bonus;
 	
-				return score2;
+				return score1 + bonus + classic_bonus;
 			}
 			
 			public void	addKill(KillType kill_type)
@@ -748,11 +747,11 @@ namespace AlienBreed
 			// clear the hazard type of tiles beyond the border of the level
 			if((x & 15) == 0)
 			{
-				v[2&0xf] = v[5&0xf] = v[8&0xf] = 0;
+				v[2] = v[5] = v[8] = 0;
 			}
 			if((y & 15) == 0)
 			{
-				v[6&0xf] = v[7&0xf] = v[8&0xf] = 0;
+				v[6] = v[7] = v[8] = 0;
 			}
 
 			int px2 = (px - x) >> 4;
@@ -958,7 +957,7 @@ namespace AlienBreed
 			
 			int x = m_ix, y = m_iy;
 
-            bool touching_gradient = false; ;
+            bool touching_gradient = false;
             TileInfo tileinfo = Game.m_tilemap.getTileByWorldCoords(Game.m_world_info.m_gradient_layer, m_ix >> 16, m_iy >> 16);
             if (tileinfo != null)
 			{
