@@ -797,8 +797,7 @@ namespace AlienBreed
                             int newy = m_iy + dy;
 
                             int cg = checkTerrainCollision(newx, newy, w, h);
-                            int gc = GET_COL_MASK(cg);
-                            if (gc == 0)
+                            if (GET_COL_MASK(cg) == 0)
                             {
                                 m_curr_dir = (DirCode)curr_dir;
                                 m_patrol_time = 0.25f + ((float)AppMain.rnd.NextDouble()) * 0.75f;
@@ -807,8 +806,7 @@ namespace AlienBreed
                             }
                             else
                             {
-                                int newcurr = curr_dir + off;
-                                curr_dir = newcurr;
+                                curr_dir += off;
                             }
                         }
                     }
@@ -863,8 +861,8 @@ namespace AlienBreed
                     {
                         DirCode bestdir = DirCode.DirCode_Down;
 
-                        float xdist = (float)(player.m_pos_x + 16 - m_pos_x);
-                        float ydist = (float)(player.m_pos_y + 16 - m_pos_y);
+                        float xdist = player.m_pos_x + 16 - m_pos_x;
+                        float ydist = player.m_pos_y + 16 - m_pos_y;
 
                         if (Math.Abs(xdist) < m_width && Math.Abs(ydist) < m_height)
                         {
@@ -1122,8 +1120,6 @@ namespace AlienBreed
 
 		static public Alien checkCollision(int wx, int wy, int range)
 		{
-			Alien st = null;
-
 			for(Alien i = m_first; i != null; i = i.m_next)
 			{
 				if(i.checkObjectCollision(wx, wy, range))
@@ -1132,7 +1128,7 @@ namespace AlienBreed
 				}
 			}
 
-			return st;
+			return null;
 		}
 
 		static public void processAll(float frametime)
