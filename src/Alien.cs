@@ -964,11 +964,11 @@ namespace AlienBreed
                         if (m_ix != newx || m_iy != newy)
                         {
                             m_curr_anim = m_run_anims;
-                            AnimSet db = m_animsets[m_curr_anim];
+                            AnimSet anim_set = m_animsets[m_curr_anim];
 
                             m_irot = (4 * 1024 - 1) * (int)m_curr_dir / (int)DirCode.DirCode_Cnt;
 
-                            db.process(timestep);
+                            anim_set.process(timestep);
                         }
 
                         m_ix = newx;
@@ -978,11 +978,11 @@ namespace AlienBreed
                 case AIMode.AIMode_Dying:
                 default:
                     {
-                        AnimSet as_i = m_animsets[m_curr_anim];
+                        AnimSet anim_set = m_animsets[m_curr_anim];
 
-                        as_i.process(timestep);
+                        anim_set.process(timestep);
 
-                        if (as_i.isFinished())
+                        if (anim_set.isFinished())
                         {
                             m_remove = true;
                             Game.play(m_death_sfx);
