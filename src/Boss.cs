@@ -154,7 +154,7 @@ namespace AlienBreed
 
 				public override bool damage( int damage_val, DamageType damage_type = DamageType.DamageType_Unspecified, int damage_parm = -1 )
 				{
-					if ((damage_type == DamageType.DamageType_Projectile) && (damage_parm == 0))
+					if ((damage_type == DamageType.DamageType_Projectile) && (damage_parm == (int)Projectile.Projectile_Type.Type_Bullet))
 					{
 						m_owner.m_hit_by_bullet = true;
 					}
@@ -558,7 +558,7 @@ namespace AlienBreed
 
 				public override bool damage( int damage_val, DamageType damage_type = DamageType.DamageType_Unspecified, int damage_parm = -1 )
 				{
-					if ((damage_type == DamageType.DamageType_Projectile) && (damage_parm == 0))
+					if ((damage_type == DamageType.DamageType_Projectile) && (damage_parm == (int)Projectile.Projectile_Type.Type_Bullet))
 					{
 						m_owner.m_hit_by_bullet = true;
 					}
