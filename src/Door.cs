@@ -206,11 +206,11 @@ namespace AlienBreed
 					
 					if (m_type == Door_Type.Type_Vertical) 
 					{
-						tilegid = m_gids[1, dif, m_frame];							
+						tilegid = m_gids[(int)Door_Type.Type_Vertical, dif, m_frame];							
 					} 
 					else if (m_type == Door_Type.Type_Horizontal)
 					{
-						tilegid = m_gids[0, dif, m_frame];
+						tilegid = m_gids[(int)Door_Type.Type_Horizontal, dif, m_frame];
 					}
 	
 					Game.m_tilemap.writeTileByTileCoords(Game.m_world_info.m_base_layer, wx/16, wy/16, (ushort)(tilegid));
