@@ -292,9 +292,7 @@ namespace AlienBreed {
 			if (wx<0 || wx>=m_width) return 0;
 			if (wy<0 || wy>=m_height) return 0;
 			
-			ushort tmp=m_collision_map[wy*m_width+wx];
-
-			return tmp;
+			return m_collision_map[wy*m_width+wx];
 		}
 		
 		public void writeTileCollisionData(int wx,int wy, ushort data) {
@@ -346,11 +344,11 @@ namespace AlienBreed {
 				
 				val <<=6;
 				if (chars[ix]>='A' && chars[ix]<='Z') {
-					val|=(int)(chars[ix]-'A');
+					val|=chars[ix]-'A';
 				} else if (chars[ix]>='a' && chars[ix]<='z') {
-					val|=(int)(chars[ix]-'a'+26);
+					val|=chars[ix]-'a'+26;
 				} else if (chars[ix]>='0' && chars[ix]<='9') {
-					val|=(int)(chars[ix]-'0'+52);
+					val|=chars[ix]-'0'+52;
 				} else if (chars[ix]=='+') {
 					val|=62;
 				} else if (chars[ix]=='/') {
@@ -457,13 +455,13 @@ namespace AlienBreed {
 						System.Array.Resize<TileInfo>(ref m_tile_infos,tile_info_max);
 						for (int ix3=tile_info_ix;ix3<tile_info_max;ix3++) {
 							m_tile_infos[ix3] = new TileInfo(); ;
-							m_tile_infos[ix3].m_id = ix3-(int)tileset.m_first_gid;
+							m_tile_infos[ix3].m_id = ix3-tileset.m_first_gid;
 							m_tile_infos[ix3].m_gid = ix3;
 						}
 					}
 
                     int tileset_lookup_ix = m_tileset_lookup.GetLength(0);
-                    int tileset_lookup_max = (int)(tileset.m_n_cols * tileset.m_n_rows + tileset.m_first_gid);
+                    int tileset_lookup_max = tileset.m_n_cols * tileset.m_n_rows + tileset.m_first_gid;
 					if (tileset_lookup_max>tileset_lookup_ix) {
                         System.Array.Resize<TileSet>(ref m_tileset_lookup, tileset_lookup_max);
 						for (int ix3=tileset_lookup_ix;ix3<tileset_lookup_max;ix3++) {
@@ -794,9 +792,7 @@ namespace AlienBreed {
 				if (tile_id>=m_tileset_lookup.GetLength(0)) continue;
 				tileset = m_tileset_lookup[tile_id];
 				
-				int fixer = (int) tileset.m_first_gid;
-				
-				tileset_id = tile_id-fixer;
+				tileset_id = tile_id-tileset.m_first_gid;
                 if (tile_info!=null && tile_info.m_animtype!=AnimManager.AnimType.Anim_None) {
                   tileset_id+=tile_info.m_animframe;				
 				}
