@@ -345,7 +345,7 @@ namespace AlienBreed
                         if (tile_info.m_hazard_type != AnimManager.HazardType.Hazard_None)
                         {
                             ushort _ct = tm.getTileCollisionData(c*16,r*16);
-                            _ct = (ushort)( ((ushort)tile_info.m_hazard_type << 4) | ((ushort)15 & _ct));
+                            _ct = (ushort)( ((ushort)tile_info.m_hazard_type << 4) | ((ushort)DirectionCode.ALL_CODE & _ct));
                             tm.writeTileCollisionData(c*16, r*16, _ct);
                         }
                     }
