@@ -581,7 +581,7 @@ namespace AlienBreed
 			int xx = ViewManager.getScreenWidth();
 			int yy = ViewManager.getScreenHeight();
 			
-			int xs = MaxStars;
+			int xs = 128;
 			int spacing = 130;
 
 			int pos = 0;
@@ -843,9 +843,9 @@ namespace AlienBreed
 				if (CSound.ismusicplaying() == -1)
 				{
 					if (SaveMgr.isRetroMode())
-						CSound.playmusic(0);
+						CSound.playmusic((int)Music.STARTUP);
 					else
-						CSound.playmusic(1);
+						CSound.playmusic((int)Music.CREDITS);
 				}
 			}
 			else
