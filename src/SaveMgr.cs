@@ -49,7 +49,7 @@ namespace AlienBreed
 			if (isRetroMode())
 				return (false);
 			deck_id--;
-			if (world_id >= 0 && world_id < 5 && deck_id >= 0 && deck_id < MaxLevels)
+			if (world_id >= 0 && world_id < MaxWorlds && deck_id >= 0 && deck_id < MaxLevels)
 			{
 				GameState _state = m_save_data.m_game_states[world_id];
 				_state.m_levels[deck_id].preserveState();
@@ -63,7 +63,7 @@ namespace AlienBreed
 			if (isRetroMode())
 				return (false);
 			deck_id--;
-			if (world_id >= 0 && world_id < 5 && deck_id >= 0 && deck_id < MaxLevels)
+			if (world_id >= 0 && world_id < MaxWorlds && deck_id >= 0 && deck_id < MaxLevels)
 			{
 				GameState _state = m_save_data.m_game_states[world_id];
 				if (_state.m_levels[deck_id].m_valid_record)
@@ -78,7 +78,7 @@ namespace AlienBreed
 		 static public int restoreActivePickupLayer(int world_id, int deck_id)
 		{
 			deck_id--;
-			if (world_id >= 0 && world_id < 5 && deck_id >= 0 && deck_id < MaxLevels)
+			if (world_id >= 0 && world_id < MaxWorlds && deck_id >= 0 && deck_id < MaxLevels)
 			{
 				GameState _state = m_save_data.m_game_states[world_id];
 				if (_state.m_levels[deck_id].m_valid_record)
@@ -94,7 +94,7 @@ namespace AlienBreed
 			if (isRetroMode())
 				return;
 			deck_id--;
-			if (world_id >= 0 && world_id < 5 && deck_id >= 0 && deck_id < MaxLevels)
+			if (world_id >= 0 && world_id < MaxWorlds && deck_id >= 0 && deck_id < MaxLevels)
 			{
 				GameState _state = m_save_data.m_game_states[world_id];
 				_state.m_levels[deck_id].m_valid_record = false;
@@ -116,7 +116,7 @@ namespace AlienBreed
 			if (isRetroMode())
 				return (false);
 			deck_id--;
-			if (world_id >= 0 && world_id < 5 && deck_id >= 0 && deck_id < MaxLevels)
+			if (world_id >= 0 && world_id < MaxWorlds && deck_id >= 0 && deck_id < MaxLevels)
 			{
 				GameState _state = m_save_data.m_game_states[world_id];
 				return (_state.m_levels[deck_id].m_valid_record);
@@ -128,7 +128,7 @@ namespace AlienBreed
 		 static public bool isDeckUnlocked(int world_id, int deck_id)
 		{
 			deck_id--;
-			if (world_id >= 0 && world_id < 5 && deck_id >= 0 && deck_id < MaxLevels)
+			if (world_id >= 0 && world_id < MaxWorlds && deck_id >= 0 && deck_id < MaxLevels)
 			{
 				GameState _state = m_save_data.m_game_states[world_id];
 				return (_state.m_levels[deck_id].m_unlocked);
@@ -139,7 +139,7 @@ namespace AlienBreed
 		 static public bool unlockDeck(int world_id, int deck_id)
 		{
 			deck_id--;
-			if (world_id >= 0 && world_id < 5 && deck_id >= 0 && deck_id < MaxLevels)
+			if (world_id >= 0 && world_id < MaxWorlds && deck_id >= 0 && deck_id < MaxLevels)
 			{
 				GameState _state = m_save_data.m_game_states[world_id];
 				_state.m_levels[deck_id].m_unlocked = true;
@@ -151,7 +151,7 @@ namespace AlienBreed
 		 static public float getDeckPlayTime(int world_id, int deck_id)
 		{
 			deck_id--;
-			if (world_id >= 0 && world_id < 5 && deck_id >= 0 && deck_id < MaxLevels)
+			if (world_id >= 0 && world_id < MaxWorlds && deck_id >= 0 && deck_id < MaxLevels)
 			{
 				GameState _state = m_save_data.m_game_states[world_id];
 				return (_state.m_levels[deck_id].m_play_time);
@@ -162,7 +162,7 @@ namespace AlienBreed
 		 static public float getDeckBestCompletionTime(int world_id, int deck_id)
 		{
 			deck_id--;
-			if (world_id >= 0 && world_id < 5 && deck_id >= 0 && deck_id < MaxLevels)
+			if (world_id >= 0 && world_id < MaxWorlds && deck_id >= 0 && deck_id < MaxLevels)
 			{
 				GameState _state = m_save_data.m_game_states[world_id];
 				return (_state.m_levels[deck_id].m_best_completion_time);
@@ -174,7 +174,7 @@ namespace AlienBreed
 		 static public bool getDeckComplete(int world_id, int deck_id)
 		{
 			deck_id--;
-			if (world_id >= 0 && world_id < 5 && deck_id >= 0 && deck_id < MaxLevels)
+			if (world_id >= 0 && world_id < MaxWorlds && deck_id >= 0 && deck_id < MaxLevels)
 			{
 				GameState _state = m_save_data.m_game_states[world_id];
 				return (_state.m_levels[deck_id].m_best_completion_time >= 0 || _state.m_levels[deck_id].m_complete_retro == true);
@@ -185,7 +185,7 @@ namespace AlienBreed
 		 static public int getDeckScore(int world_id, int deck_id)
 		{
 			deck_id--;
-			if (world_id >= 0 && world_id < 5 && deck_id >= 0 && deck_id < MaxLevels)
+			if (world_id >= 0 && world_id < MaxWorlds && deck_id >= 0 && deck_id < MaxLevels)
 			{
 				GameState _state = m_save_data.m_game_states[world_id];
 				return (_state.m_levels[deck_id].m_current_score);
@@ -196,7 +196,7 @@ namespace AlienBreed
 		 static public int getDeckHighScore(int world_id, int deck_id)
 		{
 			deck_id--;
-			if (world_id >= 0 && world_id < 5 && deck_id >= 0 && deck_id < MaxLevels)
+			if (world_id >= 0 && world_id < MaxWorlds && deck_id >= 0 && deck_id < MaxLevels)
 			{
 				GameState _state = m_save_data.m_game_states[world_id];
 				if (isRetroMode())
@@ -209,7 +209,7 @@ namespace AlienBreed
 		 static public int getDeckKills(int world_id, int deck_id)
 		{
 			deck_id--;
-			if (world_id >= 0 && world_id < 5 && deck_id >= 0 && deck_id < MaxLevels)
+			if (world_id >= 0 && world_id < MaxWorlds && deck_id >= 0 && deck_id < MaxLevels)
 			{
 				GameState _state = m_save_data.m_game_states[world_id];
 				int normal = _state.m_levels[deck_id].m_normal_kills;
@@ -232,7 +232,7 @@ namespace AlienBreed
 		 static public int getWorldTotalScore(int world_id)
 		{
 			int total = 0;
-			if (world_id >= 0 && world_id < 5)
+			if (world_id >= 0 && world_id < MaxWorlds)
 			{
 				GameState _state = m_save_data.m_game_states[world_id];
 				for (int k = 0; k < MaxLevels; k++)
@@ -259,7 +259,7 @@ namespace AlienBreed
 		 static public bool postScore(int world_id, int deck_id, int score, float play_time)
 		{
 			deck_id--;
-			if (world_id >= 0 && world_id < 5 && deck_id >= 0 && deck_id < MaxLevels)
+			if (world_id >= 0 && world_id < MaxWorlds && deck_id >= 0 && deck_id < MaxLevels)
 			{
 				GameState _state = m_save_data.m_game_states[world_id];
 				if (isRetroMode())
@@ -396,7 +396,7 @@ namespace AlienBreed
 
 		 static public void restoreAchievements()
 		{
-			for (int i = 0; i < 35; i++)
+			for (int i = 0; i < (int)Achievements.AchId.Cnt; i++)
 			{
 				Achievements.Achievement ach = Achievements.getAchievement(i);
 				if (ach != null)
@@ -409,7 +409,7 @@ namespace AlienBreed
 
 		 static public void preserveAchievements()
 		{
-			for (int i = 0; i < 35; i++)
+			for (int i = 0; i < (int)Achievements.AchId.Cnt; i++)
 			{
 				Achievements.Achievement ach = Achievements.getAchievement(i);
 				if (ach != null)
