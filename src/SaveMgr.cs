@@ -14,14 +14,12 @@ namespace AlienBreed
 
 		 static public bool read()
 		{
-			bool rc = m_save_data.readsavedata();
-			return rc;
+			return m_save_data.readsavedata();
 		}
 
 		 static public bool write()
 		{
-			bool rc = m_save_data.writesavedata();
-			return rc;
+			return m_save_data.writesavedata();
 		}
 
 		 static public bool initialise()
