@@ -138,10 +138,10 @@ namespace AlienBreed
 			public int getIconID() {return m_icon_id;}
 			public bool isHidden(){return (m_status < 0) ? false : m_is_hidden;}
 			public bool getComplete() {return (m_status<0)? true : false;}
-			public int getStatus() {return (int)m_status;}
-			public int getProgress() {return (int)m_progress;}
-			public int getProgressLimit() {return (int)m_progress_limit;}
-			public int getPercentageComplete() {return (int)m_progress_percent;}
+			public int getStatus() {return m_status;}
+			public int getProgress() {return m_progress;}
+			public int getProgressLimit() {return m_progress_limit;}
+			public int getPercentageComplete() {return m_progress_percent;}
 			
 			public Achievement()
 	        {
@@ -194,7 +194,7 @@ namespace AlienBreed
 						m_status = -1;
 					
 					if ((m_progress_limit > 0) && (m_progress <= 0))
-						m_progress = (int)((m_progress_limit * m_progress_percent) / 100);
+						m_progress = (m_progress_limit * m_progress_percent) / 100;
 				}
 			}
 			
@@ -203,7 +203,7 @@ namespace AlienBreed
 				m_progress = val;
 				m_progress_percent = 0;
 				if (m_progress_limit > 0)
-					m_progress_percent = (int)((m_progress * 100) / m_progress_limit);
+					m_progress_percent = (m_progress * 100) / m_progress_limit;
 				if (m_progress >= m_progress_limit)
 					m_status = -1;
 			}
@@ -222,7 +222,7 @@ namespace AlienBreed
 						m_progress = m_progress_limit;
 					
 					if(m_progress_limit > 0)
-			        	m_progress_percent = (int)((m_progress * 100) / m_progress_limit);
+			        	m_progress_percent = (m_progress * 100) / m_progress_limit;
 					if (m_progress >= m_progress_limit)
 					{
 						m_status = -1;
