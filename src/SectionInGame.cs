@@ -135,14 +135,14 @@ namespace AlienBreed
 
 				m_identifier = "in_game_level_" + base_path;
 
-				int active_pickup_layer_name = -1;
+				int active_pickup_layer = -1;
 
 				if (restore)
 				{
-					active_pickup_layer_name = SaveMgr.restoreActivePickupLayer(m_world_id, m_deck_id);
+					active_pickup_layer = SaveMgr.restoreActivePickupLayer(m_world_id, m_deck_id);
 				}
 
-				Game.createWorld(active_pickup_layer_name);
+				Game.createWorld(active_pickup_layer);
 
 
 				if (restore)
