@@ -40,26 +40,26 @@ namespace AlienBreed
 					ushort flags;
 					
 					flags = Game.m_tilemap.getTileCollisionData(x, y-16);
-					Game.m_tilemap.writeTileCollisionData(x, y-16, (ushort)(flags & ~2));
+					Game.m_tilemap.writeTileCollisionData(x, y-16, (ushort)(flags & ~(int)TileMap.TileMask.TileMask_Floor));
 					
 					flags = Game.m_tilemap.getTileCollisionData(x+16, y-16);
-					Game.m_tilemap.writeTileCollisionData(x+16, y-16, (ushort)(flags & ~2));
+					Game.m_tilemap.writeTileCollisionData(x+16, y-16, (ushort)(flags & ~(int)TileMap.TileMask.TileMask_Floor));
 					
 					for (int k=0; k<4; ++k)
 					{
-						Game.m_tilemap.writeTileCollisionData(x-16, y, 15);
+						Game.m_tilemap.writeTileCollisionData(x-16, y, (ushort)WorldInfo.DirectionCode.ALL_CODE);
 						Game.m_tilemap.writeTileCollisionData(x,    y, 0);
 						Game.m_tilemap.writeTileCollisionData(x+16, y, 0);
-						Game.m_tilemap.writeTileCollisionData(x+32, y, 15);
+						Game.m_tilemap.writeTileCollisionData(x+32, y, (ushort)WorldInfo.DirectionCode.ALL_CODE);
 						
 						y += 16;
 					}
 					
 					flags = Game.m_tilemap.getTileCollisionData(x, y);
-					Game.m_tilemap.writeTileCollisionData(x, y, (ushort)(flags & ~1));
+					Game.m_tilemap.writeTileCollisionData(x, y, (ushort)(flags & ~(int)TileMap.TileMask.TileMask_Ceiling));
 					
 					flags = Game.m_tilemap.getTileCollisionData(x+16, y);
-					Game.m_tilemap.writeTileCollisionData(x+16, y, (ushort)(flags & ~1));
+					Game.m_tilemap.writeTileCollisionData(x+16, y, (ushort)(flags & ~(int)TileMap.TileMask.TileMask_Ceiling));
 				}
 
 				if (m_platforms_c + 1 >= m_platforms.GetLength(0))
