@@ -213,7 +213,7 @@ namespace AlienBreed
 				{
 					break;
 				}
-				case 0:
+				case (int)GameInfo.storyID.StoryLevel_AB:
 				{
 					switch(deck_id)
 					{
@@ -255,7 +255,7 @@ namespace AlienBreed
 
 					break;
 				}
-				case 1:
+				case (int)GameInfo.storyID.StoryLevel_ABSE:
 				{
 					switch(deck_id)
 					{
@@ -328,7 +328,7 @@ namespace AlienBreed
 
 					break;
 				}
-				case 3:
+				case (int)GameInfo.storyID.StoryLevel_Convergence:
 				{
 					switch(deck_id)
 					{
@@ -361,7 +361,7 @@ namespace AlienBreed
 					
 					break;
 				}
-				case 4:
+				case (int)GameInfo.storyID.StoryLevel_Valiance:
 				{
 					switch(deck_id)
 					{
