@@ -765,7 +765,7 @@ namespace AlienBreed
                             m_boss_arcs_start.setTriggered(false);
                             m_anim_boss_arcs.setMode(AnimManager.AnimType.Anim_UseAnim);
                             m_arc_offset = 0;
-                            m_arc_timer = 4.0f;
+                            m_arc_timer = ArcTime;
                             m_arc_enabled = true;
                         }
 
