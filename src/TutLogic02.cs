@@ -212,7 +212,7 @@ namespace AlienBreed
 			m_deck_lift = TriggerObj.findTrigger("deck_lift");
 			
 			m_doors_closed=0;
-			setState(1);
+			setState((int)LogicState.State_BossEnabled);
 
 			TriggerObj trig=null;
 			int n;
@@ -342,7 +342,7 @@ namespace AlienBreed
 
 								if (m_doors_closed == 7)
 								{
-									setState(1);
+									setState((int)LogicState.State_BossEnabled);
 									// save AFTER we process the logic so we get the right state toggle for this skill
 									SaveMgr.preserveState( Game.getWorldID(), Game.getDeckID() );
 								}
@@ -361,7 +361,7 @@ namespace AlienBreed
 				{
 					if (m_boss_lair.isTriggered() == true)
 					{
-						setState(2);
+						setState((int)LogicState.State_BossTriggered);
 						SaveMgr.preserveState( Game.getWorldID(), Game.getDeckID() );
 					}
 					break;
@@ -372,7 +372,7 @@ namespace AlienBreed
 				{
 					if (Boss.isDead()==true)
 					{
-						setState(3);
+						setState((int)LogicState.State_BossDead);
 						SaveMgr.preserveState( Game.getWorldID(), Game.getDeckID() );
 					}
 					break;
@@ -383,7 +383,7 @@ namespace AlienBreed
 				{
 					if (m_exit_switch.isTriggered() == true)
 					{
-						setState(4);
+						setState((int)LogicState.State_CountdownStarted);
 						SaveMgr.preserveState( Game.getWorldID(), Game.getDeckID() );
 					}
 					break;
