@@ -599,13 +599,13 @@ namespace AlienBreed
 					{
 						if (m_curr_trigger!=null)
 						{
-							if (SaveMgr.getTrackedItem(80+itemnum)!=0)
+							if (SaveMgr.getTrackedItem(SaveMgr.TutorialId_First+itemnum)!=0)
 							{
 								// check
 								return;
 							}
 							// tell the savemgr we saw it
-							SaveMgr.setTrackedItem(80+itemnum,1);
+							SaveMgr.setTrackedItem(SaveMgr.TutorialId_First+itemnum,1);
 							SaveMgr.write();
 
 
@@ -656,13 +656,13 @@ namespace AlienBreed
 					{
 						if (m_curr_trigger!=null)
 						{
-							if (SaveMgr.getTrackedItem(80+itemnum)!=0)
+							if (SaveMgr.getTrackedItem(SaveMgr.TutorialId_First+itemnum)!=0)
 							{
 								// check
 								return;
 							}
 							// tell the savemgr we saw it
-							SaveMgr.setTrackedItem(80+itemnum,1);
+							SaveMgr.setTrackedItem(SaveMgr.TutorialId_First+itemnum,1);
 							SaveMgr.write();
 
 							// level trigger one shot
@@ -728,7 +728,7 @@ namespace AlienBreed
 				if (m_curr_trigger.isInTrigger(wx,wy))
 				{
 					// level trigger one shot
-					SaveMgr.setTrackedItem((uint)(80+(m_curr_trigger.m_type+1)),1);
+					SaveMgr.setTrackedItem((uint)(SaveMgr.TutorialId_First+(m_curr_trigger.m_type+1)),1);
 					SaveMgr.write();
 
 					// setup the widget						
@@ -816,7 +816,7 @@ namespace AlienBreed
 			{
 				item.m_screen_text = TranslationMgr.get("tutorial_label_"+item.m_name);
 				item.m_description = TranslationMgr.get("tutorial_text_"+item.m_name);
-				if (SaveMgr.getTrackedItem(80+itemnum)!=0)
+				if (SaveMgr.getTrackedItem(SaveMgr.TutorialId_First+itemnum)!=0)
 				{
 					// already seen before
 					item.m_hide_cnt=0;
