@@ -579,15 +579,15 @@ namespace AlienBreed
             // health
             int w = m_hud_health;
             if (Player.m_players[0] != null && Player.m_players[0].m_dead_timer > 0.0f && w == 100) w = 0;
-            uint flash = m_flash_health_time > 0.0f ? (uint)m_hud_alert_colour : 0xffffffff;
-            Sprites.SetColorF(w > 40 ? flash : m_hud_warn_colour);
+            uint health_flash = m_flash_health_time > 0.0f ? m_hud_alert_colour : 0xffffffff;
+            Sprites.SetColorF(w > 40 ? health_flash : m_hud_warn_colour);
             Sprites.AddSprite(m_hud_bits_texture, (int)((a-52)*to_scale), hud_ty + hud_y_pad, (int)(64 * to_scale), (int)(64 * to_scale), 0.0f, 0.0f, 64.0f / 512, 256.0f / 512);
             Sprites.SetColorF(w > 40 ? 0xffffffff : m_hud_warn_colour);
             drawNum((int)(a*to_scale), hud_ty + hud_y_pad, to_scale, 8, w > 99 ? 99 : w);
 
             // lives
-            uint alief = m_flash_life_time > 0.0f ? (uint)m_hud_alert_colour : 0xffffffff;
-            Sprites.SetColorF(alief);
+            uint lives_flash = m_flash_life_time > 0.0f ? m_hud_alert_colour : 0xffffffff;
+            Sprites.SetColorF(lives_flash);
             Sprites.AddSprite(m_hud_bits_texture, (int)((b-52)*to_scale), hud_ty + hud_y_pad, (int)(64 * to_scale), (int)(64 * to_scale), 64.0f / 512, 0.0f, 64.0f / 512, 256.0f / 512);
             Sprites.SetColorF(0xffffffff);
             drawNum((int)(b * to_scale), hud_ty + hud_y_pad, to_scale, 8, m_hud_lives > 99 ? 99 : m_hud_lives);
@@ -604,8 +604,8 @@ namespace AlienBreed
             }
 
             // ammo
-            uint ammof = m_flash_ammo_time > 0.0f ? (uint)m_hud_alert_colour : 0xffffffff;
-            Sprites.SetColorF(inv.m_ammo > round ? ammof : m_hud_warn_colour );
+            uint ammo_flash = m_flash_ammo_time > 0.0f ? m_hud_alert_colour : 0xffffffff;
+            Sprites.SetColorF(inv.m_ammo > round ? ammo_flash : m_hud_warn_colour );
             Sprites.AddSprite(m_hud_bits_texture, (int)((c - 52) * to_scale), hud_ty+hud_y_pad, (int)(64 * to_scale), (int)(64 * to_scale), 128.0f / 512.0f, 0.0f, 64.0f / 512, 256.0f / 512);
             Sprites.SetColorF(inv.m_ammo > round ? 0xffffffff : m_hud_warn_colour);
             tx = drawNum((int)(c*to_scale), hud_ty+ hud_y_pad, to_scale, 8, total_ammo > 999 ? 999 : total_ammo);
@@ -622,15 +622,15 @@ namespace AlienBreed
             }
 
             // keys
-            uint keysf = m_flash_key_time > 0.0f ? (uint)m_hud_alert_colour : 0xffffffff;
-            Sprites.SetColorF(m_keys_required ? m_hud_warn_colour : keysf);
+            uint keys_flash = m_flash_key_time > 0.0f ? m_hud_alert_colour : 0xffffffff;
+            Sprites.SetColorF(m_keys_required ? m_hud_warn_colour : keys_flash);
             Sprites.AddSprite(m_hud_bits_texture, (int)((d - 52) * (to_scale)), hud_ty+ hud_y_pad, (int)(64 * to_scale), (int)(64 * to_scale), 192.0f / 512.0f, 0.0f / 512, 64.0f / 512, 256.0f / 512);
             Sprites.SetColorF(m_keys_required ? m_hud_warn_colour : 0xffffffff);
             drawNum((int)(d * to_scale), hud_ty + hud_y_pad, to_scale, 8, m_hud_keys > 999 ? 999 : m_hud_keys);
 
 
-            uint mchipf = m_flash_credit_time > 0.0f ? (uint)m_hud_alert_colour : 0xffffffff;
-            Sprites.SetColorF(mchipf);
+            uint credits_flash = m_flash_credit_time > 0.0f ? m_hud_alert_colour : 0xffffffff;
+            Sprites.SetColorF(credits_flash);
             Sprites.AddSprite(m_hud_bits_texture, (int)((e - 52) * (to_scale)), hud_ty+ hud_y_pad, (int)(64 * to_scale), (int)(64 * to_scale), 256.0f / 512.0f, 0.0f / 512, 64.0f / 512, 256.0f / 512);
             Sprites.SetColorF(0xffffffff);
             drawNum((int)(e * to_scale), hud_ty + hud_y_pad, to_scale, 8, m_hud_credits > 9999999 ? 9999999 : m_hud_credits);
