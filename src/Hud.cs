@@ -565,32 +565,32 @@ namespace AlienBreed
 
             // now for the real deal.
 
-            float a = 74.0f;
-            float b = 273.0f;
-            float c = 432.0f;
-            float d = 747.0f;
-            float e = 948.0f;
-            float z = 1350.0f;
+            float health_x = 74.0f;
+            float lives_x = 273.0f;
+            float ammo_x = 432.0f;
+            float keys_x = 747.0f;
+            float credits_x = 948.0f;
+            float score_x = 1350.0f;
             float tx;
 
             int hud_ty = 36 * (int)hud_width / 2048;
-            float to_scale = ((float)hud_width / 2048);
+            float to_scale = (hud_width / 2048);
 
             // health
-            int w = m_hud_health;
-            if (Player.m_players[0] != null && Player.m_players[0].m_dead_timer > 0.0f && w == 100) w = 0;
+            int health = m_hud_health;
+            if (Player.m_players[0] != null && Player.m_players[0].m_dead_timer > 0.0f && health == 100) health = 0;
             uint health_flash = m_flash_health_time > 0.0f ? m_hud_alert_colour : 0xffffffff;
-            Sprites.SetColorF(w > 40 ? health_flash : m_hud_warn_colour);
-            Sprites.AddSprite(m_hud_bits_texture, (int)((a-52)*to_scale), hud_ty + hud_y_pad, (int)(64 * to_scale), (int)(64 * to_scale), 0.0f, 0.0f, 64.0f / 512, 256.0f / 512);
-            Sprites.SetColorF(w > 40 ? 0xffffffff : m_hud_warn_colour);
-            drawNum((int)(a*to_scale), hud_ty + hud_y_pad, to_scale, 8, w > 99 ? 99 : w);
+            Sprites.SetColorF(health > 40 ? health_flash : m_hud_warn_colour);
+            Sprites.AddSprite(m_hud_bits_texture, (int)((health_x-52)*to_scale), hud_ty + hud_y_pad, (int)(64 * to_scale), (int)(64 * to_scale), 0.0f, 0.0f, 64.0f / 512, 256.0f / 512);
+            Sprites.SetColorF(health > 40 ? 0xffffffff : m_hud_warn_colour);
+            drawNum((int)(health_x*to_scale), hud_ty + hud_y_pad, to_scale, 8, health > 99 ? 99 : health);
 
             // lives
             uint lives_flash = m_flash_life_time > 0.0f ? m_hud_alert_colour : 0xffffffff;
             Sprites.SetColorF(lives_flash);
-            Sprites.AddSprite(m_hud_bits_texture, (int)((b-52)*to_scale), hud_ty + hud_y_pad, (int)(64 * to_scale), (int)(64 * to_scale), 64.0f / 512, 0.0f, 64.0f / 512, 256.0f / 512);
+            Sprites.AddSprite(m_hud_bits_texture, (int)((lives_x-52)*to_scale), hud_ty + hud_y_pad, (int)(64 * to_scale), (int)(64 * to_scale), 64.0f / 512, 0.0f, 64.0f / 512, 256.0f / 512);
             Sprites.SetColorF(0xffffffff);
-            drawNum((int)(b * to_scale), hud_ty + hud_y_pad, to_scale, 8, m_hud_lives > 99 ? 99 : m_hud_lives);
+            drawNum((int)(lives_x * to_scale), hud_ty + hud_y_pad, to_scale, 8, m_hud_lives > 99 ? 99 : m_hud_lives);
 
             int round = Game.getConfig().m_rounds_per_clip;
             if (round < 1) round = 1;
@@ -606,9 +606,9 @@ namespace AlienBreed
             // ammo
             uint ammo_flash = m_flash_ammo_time > 0.0f ? m_hud_alert_colour : 0xffffffff;
             Sprites.SetColorF(inv.m_ammo > round ? ammo_flash : m_hud_warn_colour );
-            Sprites.AddSprite(m_hud_bits_texture, (int)((c - 52) * to_scale), hud_ty+hud_y_pad, (int)(64 * to_scale), (int)(64 * to_scale), 128.0f / 512.0f, 0.0f, 64.0f / 512, 256.0f / 512);
+            Sprites.AddSprite(m_hud_bits_texture, (int)((ammo_x - 52) * to_scale), hud_ty+hud_y_pad, (int)(64 * to_scale), (int)(64 * to_scale), 128.0f / 512.0f, 0.0f, 64.0f / 512, 256.0f / 512);
             Sprites.SetColorF(inv.m_ammo > round ? 0xffffffff : m_hud_warn_colour);
-            tx = drawNum((int)(c*to_scale), hud_ty+ hud_y_pad, to_scale, 8, total_ammo > 999 ? 999 : total_ammo);
+            tx = drawNum((int)(ammo_x*to_scale), hud_ty+ hud_y_pad, to_scale, 8, total_ammo > 999 ? 999 : total_ammo);
             Sprites.AddSprite(m_hud_bits_texture, (int)tx, hud_ty+ hud_y_pad, (int)(40 * to_scale), (int)(64 * to_scale), 400.0f / 512.0f, 256.0f / 512.0f, 40.0f / 512, 256.0f / 512);
 
 
@@ -624,16 +624,16 @@ namespace AlienBreed
             // keys
             uint keys_flash = m_flash_key_time > 0.0f ? m_hud_alert_colour : 0xffffffff;
             Sprites.SetColorF(m_keys_required ? m_hud_warn_colour : keys_flash);
-            Sprites.AddSprite(m_hud_bits_texture, (int)((d - 52) * (to_scale)), hud_ty+ hud_y_pad, (int)(64 * to_scale), (int)(64 * to_scale), 192.0f / 512.0f, 0.0f / 512, 64.0f / 512, 256.0f / 512);
+            Sprites.AddSprite(m_hud_bits_texture, (int)((keys_x - 52) * (to_scale)), hud_ty+ hud_y_pad, (int)(64 * to_scale), (int)(64 * to_scale), 192.0f / 512.0f, 0.0f / 512, 64.0f / 512, 256.0f / 512);
             Sprites.SetColorF(m_keys_required ? m_hud_warn_colour : 0xffffffff);
-            drawNum((int)(d * to_scale), hud_ty + hud_y_pad, to_scale, 8, m_hud_keys > 999 ? 999 : m_hud_keys);
+            drawNum((int)(keys_x * to_scale), hud_ty + hud_y_pad, to_scale, 8, m_hud_keys > 999 ? 999 : m_hud_keys);
 
 
             uint credits_flash = m_flash_credit_time > 0.0f ? m_hud_alert_colour : 0xffffffff;
             Sprites.SetColorF(credits_flash);
-            Sprites.AddSprite(m_hud_bits_texture, (int)((e - 52) * (to_scale)), hud_ty+ hud_y_pad, (int)(64 * to_scale), (int)(64 * to_scale), 256.0f / 512.0f, 0.0f / 512, 64.0f / 512, 256.0f / 512);
+            Sprites.AddSprite(m_hud_bits_texture, (int)((credits_x - 52) * (to_scale)), hud_ty+ hud_y_pad, (int)(64 * to_scale), (int)(64 * to_scale), 256.0f / 512.0f, 0.0f / 512, 64.0f / 512, 256.0f / 512);
             Sprites.SetColorF(0xffffffff);
-            drawNum((int)(e * to_scale), hud_ty + hud_y_pad, to_scale, 8, m_hud_credits > 9999999 ? 9999999 : m_hud_credits);
+            drawNum((int)(credits_x * to_scale), hud_ty + hud_y_pad, to_scale, 8, m_hud_credits > 9999999 ? 9999999 : m_hud_credits);
 
 
             if (in_game)
@@ -643,12 +643,12 @@ namespace AlienBreed
 
                 Sprites.SetColorF(0x657755ff);
 
-                f.print2((int)(z * to_scale), hud_ty + hud_y_pad, (int)(20*to_scale), (int)(20*to_scale), m_score_text);
+                f.print2((int)(score_x * to_scale), hud_ty + hud_y_pad, (int)(20*to_scale), (int)(20*to_scale), m_score_text);
 
 
                 Sprites.SetColorF(0xffffffff);
 
-                drawNum((int)(z * to_scale), hud_ty + hud_y_pad, to_scale, 8, m_hud_score > 999999 ? 999999 : m_hud_score);
+                drawNum((int)(score_x * to_scale), hud_ty + hud_y_pad, to_scale, 8, m_hud_score > 999999 ? 999999 : m_hud_score);
                 
             }
         }
