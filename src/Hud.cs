@@ -58,8 +58,8 @@ namespace AlienBreed
 
         static float m_new_weapon_select_timer = 0.0f;
 
-        private Waypoint[] m_waypoints = new Waypoint[8];
-        private Objective[] m_objectives = new Objective[8];
+        private Waypoint[] m_waypoints = new Waypoint[Waypoint.MaxWaypoints];
+        private Objective[] m_objectives = new Objective[Objective.MaxObjectives];
 
         public static void init()
         {
@@ -667,7 +667,7 @@ namespace AlienBreed
             public float m_flash_time;
 
 
-            static private Waypoint[] m_waypoints = new Waypoint[8];
+            static private Waypoint[] m_waypoints = new Waypoint[MaxWaypoints];
 
             public Waypoint()
             {
@@ -954,7 +954,7 @@ namespace AlienBreed
             public string m_title;
             public string m_subtitle;
 
-            static private Objective[] m_objectives = new Objective[8];
+            static private Objective[] m_objectives = new Objective[MaxObjectives];
 
             public Objective()
             {
