@@ -42,20 +42,20 @@ namespace AlienBreed
             float y;
             float w;
             float h;
-            w = screen_h;
-            h = w * (float)m_width / (float)m_height;
-            if (h > screen_w)
+            h = screen_h;
+            w = h * (float)m_width / (float)m_height;
+            if (w > screen_w)
             {
-                h = screen_w;
-                w = h * (float)m_height / (float)m_width;
+                w = screen_w;
+                h = w * (float)m_height / (float)m_width;
             }
 
-            x = screen_rect.left + (screen_w - h) / 2.0f;
-            y = screen_rect.top + (screen_h - w) / 2.0f;
+            x = screen_rect.left + (screen_w - w) / 2.0f;
+            y = screen_rect.top + (screen_h - h) / 2.0f;
 
             // render the map texture
             Sprites.SetColorF(0xffffffc0);
-            Sprites.AddSprite(m_texture, (int)x, (int)y, (int)(h), (int)(w), 0.0f, 0.0f, (float)m_width/256.0f, (float)m_height/128.0f);
+            Sprites.AddSprite(m_texture, (int)x, (int)y, (int)(w), (int)(h), 0.0f, 0.0f, (float)m_width/256.0f, (float)m_height/128.0f);
 
             if (Player.m_players[0] != null)
             {
@@ -69,11 +69,11 @@ namespace AlienBreed
                 Sprites.SetColorF(0xffffff00 + (uint)(alpha * 255.0f));
 
                 // work out the size of a pixel
-                int pw = (int)h / m_width;
+                int pw = (int)w / m_width;
 
                 // draw the player point
-                int px = (Player.m_players[0].m_ix >> 16) * (int)h / (m_width << 4);
-                int py = (Player.m_players[0].m_iy >> 16) * (int)w / (m_height << 4);
+                int px = (Player.m_players[0].m_ix >> 16) * (int)w / (m_width << 4);
+                int py = (Player.m_players[0].m_iy >> 16) * (int)h / (m_height << 4);
                 px = px - (pw >> 1);
                 py = py - (pw >> 1);
                 px = px + (int)x;
