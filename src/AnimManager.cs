@@ -301,16 +301,16 @@ namespace AlienBreed
                         {
                             tile_map.writeTileByTileCoords(layer, tx + i, ty + j, f.m_gids[ix++]);
 
-                            ushort oo = 0;
+                            ushort col_data = 0;
                             if ((hmask & 0x1) != 0)
-                                oo = hazard;
+                                col_data = hazard;
                             else
-                                oo = 0;
+                                col_data = 0;
 
                             if ((cmask & 0x1) != 0)
-                                oo |= 0xf;
+                                col_data |= 0xf;
 
-                            tile_map.writeTileCollisionData((tx + i) * 16, (ty + j) * 16, oo);
+                            tile_map.writeTileCollisionData((tx + i) * 16, (ty + j) * 16, col_data);
 
                             hmask >>= 1;
                             cmask >>= 1;
