@@ -91,7 +91,7 @@ namespace AlienBreed
 			loadsound( "select" );
 			loadsound( "explosion" );
 
-			for ( int i = 0; i < 59; i++ )
+			for ( int i = 0; i < (int)SFX.SFX_CNT; i++ )
 			{
 				m_enhanced_sample_ids[ i ] = (SFX)i;
 			}
@@ -317,12 +317,12 @@ namespace AlienBreed
 
             stopmusic();
 
-            if (choon >= 0 && choon <= 3)
+            if (choon >= 0 && choon <= (int)Music.END)
             {
                 m_bgmplayer = m_bgms[choon].CreatePlayer();
                 if (m_bgmplayer != null)
                 {
-					if ( choon != 3 )
+					if ( choon != (int)Music.END )
 						m_bgmplayer.Loop = true;
                     m_bgmplayer.Play();
                     m_bgm_playing = choon;
@@ -415,7 +415,7 @@ namespace AlienBreed
 		private static float[] 			m_fadetime=new float[32];
 		private static float[] 			m_fadestart=new float[32];
 
-		private static  SFX[] m_enhanced_sample_ids = new SFX[ 59 ];
+		private static  SFX[] m_enhanced_sample_ids = new SFX[ (int)SFX.SFX_CNT ];
 
 		private static Bgm[]			m_bgms = new Bgm[ 4 ];
         private static BgmPlayer        m_bgmplayer = null;
