@@ -182,11 +182,11 @@ namespace AlienBreed
 			
 			a = rgba & 0xff;
 			b = (uint)(((rgba >> 8) & 0xff) * m_fader);
-			b = (uint)(b & 255) << 8;
+			b = (b & 255) << 8;
 			g = (uint)(((rgba >> 16) & 0xff) * m_fader);
-			g = (uint)(g & 255) << 16;
+			g = (g & 255) << 16;
 			r = (uint)(((rgba >> 24) & 0xff) * m_fader);
-			r = (uint)(r & 255) << 24;
+			r = (r & 255) << 24;
 
 			c = r|g|b|a;
 	
@@ -338,10 +338,10 @@ namespace AlienBreed
 					case RendCommand.SET_COLOR:
 						tsa = AppMain.gettime();
 						uint c = (uint)m_commandlist[i++];
-						cr = (uint)((c >> 24) & 0xff);
-						cg = (uint)((c >> 16) & 0xff);
-						cb = (uint)((c >> 8) & 0xff);
-						ca = (uint)((c >> 0) & 0xff);
+						cr = ((c >> 24) & 0xff);
+						cg = ((c >> 16) & 0xff);
+						cb = ((c >> 8) & 0xff);
+						ca = ((c >> 0) & 0xff);
 					
 						col = new Vector4((float)cr/255.0f,(float)cg/255.0f,(float)cb/255.0f,(float)ca/255.0f);
 						
