@@ -568,9 +568,7 @@ namespace AlienBreed
 
 		public int getHeight2(int yfactor)
 		{
-			int w = this.m_fontdef.m_fchars[0].m_h * yfactor;
-
-			return(w >> this.m_subpixel_shift);
+			return((this.m_fontdef.m_fchars[0].m_h * yfactor) >> this.m_subpixel_shift);
 		}
 
 		public int getLenSubPixel(int w, int h, string txt)
