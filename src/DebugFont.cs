@@ -56,10 +56,10 @@ namespace AlienBreed
 			int i;
 			for (i = 0; i < text.Length; i++)
 			{
-				int p1 = OrderConv[chars[i]];
-				Sprites.AddSprite(mFontTexture, x, y, (SFontWidth[p1] + 1) * 16, 112, UVs[p1 * 2 + 0], UVs[p1 * 2 + 1], ((float)SFontWidth[p1] + 1) / 128.0f, 0.109375f);
+				int glyph = OrderConv[chars[i]];
+				Sprites.AddSprite(mFontTexture, x, y, (SFontWidth[glyph] + 1) * 16, 112, UVs[glyph * 2 + 0], UVs[glyph * 2 + 1], ((float)SFontWidth[glyph] + 1) / 128.0f, 0.109375f);
 
-				x += (SFontWidth[p1] + 1) * 16;
+				x += (SFontWidth[glyph] + 1) * 16;
 			}
 		}
 	}
