@@ -340,7 +340,7 @@ namespace AlienBreed
 			public AchievementItemWidget(int x, int y, int w, Achievements.Achievement ach)
 			    : base(Game.m_button_edges_txtr, x, y, w, ItemHeight, new iRect(0, 0, 1024, 80, 1024, 256))
 			{
-				m_action_filter = 3;
+				m_action_filter = (uint)(Action.Action_OnTouch | Action.Action_OnDrag);
 				m_double_draw_on_press = true;
 				
 				m_icons = Game.m_icons_txtr;

@@ -168,7 +168,7 @@ namespace AlienBreed
 				    new iRect(0,  0, 1024, 80, 1024, 256),
                             null, null)
             {
-                m_action_filter = 3;
+                m_action_filter = (uint)(Action.Action_OnTouch | Action.Action_OnDrag);
                 m_double_draw_on_press = true;
                 m_icons = Game.m_all_icons_txtr;
                 m_dragged = false;

@@ -138,7 +138,7 @@ namespace AlienBreed
 
       public CarouselSelectionWidget(int x, int y, int w, int h, CarouselWidget car) : base(x, y, w, h)
       {
-        m_action_filter = 3;
+        m_action_filter = (uint)(Action.Action_OnTouch | Action.Action_OnDrag);
         m_carousel      = car;
         m_dragged       = false;
       }

@@ -261,7 +261,7 @@ namespace AlienBreed
 
         public VScrollWidget(int x, int y, int w, int h, int padding = 0) : base(x, y, w, h)
         {
-			m_action_filter = ( 1<<1 ) | (1<<0); // touch and slide interaction.
+			m_action_filter = (uint)(Action.Action_OnTouch | Action.Action_OnDrag); // touch and slide interaction.
 			m_clip_children = true;
 			m_padding = padding;
             m_item_height = 0;

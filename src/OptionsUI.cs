@@ -123,7 +123,7 @@ namespace AlienBreed
                 new iRect(0, 0, 1024, 80, 1024, 256),
                 null, null)
             {
-                m_action_filter = 3;
+                m_action_filter = (uint)(Action.Action_OnTouch | Action.Action_OnDrag);
                 m_double_draw_on_press = true;
                 m_bg = Game.m_icons_txtr;
 
@@ -244,7 +244,7 @@ namespace AlienBreed
                 null, null,
                 icon_page)
             {
-                m_action_filter = 3;
+                m_action_filter = (uint)(Action.Action_OnTouch | Action.Action_OnDrag);
                 if (icon_page == null)
                 {
                     m_icons = Game.m_icons_txtr;

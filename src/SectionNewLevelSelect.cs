@@ -398,7 +398,7 @@ namespace AlienBreed
 			public DeckItemWidget(int x,int y,int w,string title,int deck_ix,bool is_locked,bool is_continue,bool is_info):base(Game.m_button_edges_txtr,x,y,w,ItemHeight,null,null,null)
 			{
 				m_lock_txtr = Game.m_icons_txtr;
-				m_action_filter = 0x03;
+				m_action_filter = (uint)(Action.Action_OnTouch | Action.Action_OnDrag);
 				m_double_draw_on_press = true;
 				m_title = title;
 				m_deck_ix = deck_ix;
