@@ -78,8 +78,8 @@ namespace AlienBreed
         Sprites.SetColorF(uint.MaxValue);
         Sprites.SetAlphaMode(true);
         
-        Sprites.AddSprite(Game.m_icons_txtr, 0, 1280, (int)m_w, 32, 1000.0f/1024.0f, 0, 1.0f/128.0f, 1.0f/32.0f);
-        Sprites.AddSprite(Game.m_icons_txtr, 0, 2504, (int)m_w, 32, 1000.0f/1024.0f, 0, 1.0f/128.0f, 1.0f/32.0f);
+        Sprites.AddSprite(Game.m_icons_txtr, 0, 1280, m_w, 32, 1000.0f/1024.0f, 0, 1.0f/128.0f, 1.0f/32.0f);
+        Sprites.AddSprite(Game.m_icons_txtr, 0, 2504, m_w, 32, 1000.0f/1024.0f, 0, 1.0f/128.0f, 1.0f/32.0f);
 
         Font font;
 

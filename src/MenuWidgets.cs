@@ -772,7 +772,7 @@ namespace AlienBreed
 			}
 			else
 			{
-				m_btn_confirm = new TextButtonWidget( Game.m_button_edges_txtr,margin,btn_y,w-margin,320,new iRect(0,0,(int)(border_width),160,2048,512),null,onConfirmStatic,Game.m_font,50,50,msg_confirm );
+				m_btn_confirm = new TextButtonWidget( Game.m_button_edges_txtr,margin,btn_y,w-margin,320,new iRect(0,0,border_width,160,2048,512),null,onConfirmStatic,Game.m_font,50,50,msg_confirm );
 
 				m_btn_confirm.m_text_x_offset = -0.3f;
 

@@ -86,7 +86,7 @@ namespace AlienBreed
 				m_accuracy = 0;
 				if (Player.m_inventories[0].getShotsFired()>0) m_accuracy = 100*Player.m_inventories[0].getAliensHit()/Player.m_inventories[0].getShotsFired();;
 				m_bonus = Game.getConfig().m_bonus*m_total_kills*m_accuracy/100;
-				m_classic_bonus = (SaveMgr.isRetroMode()) ? (int)(Game.getConfig().m_classic_bonus):0;
+				m_classic_bonus = (SaveMgr.isRetroMode()) ? Game.getConfig().m_classic_bonus:0;
 
 				if (SaveMgr.isMusic()) CSound.playmusic(3);
 
