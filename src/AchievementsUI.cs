@@ -157,7 +157,7 @@ namespace AlienBreed
 				int tot_achievements = Achievements.getNumAchievements ();
 				int tot_complete = 0;
 				
-				for(int i = 0; i < 35; i++) {
+				for(int i = 0; i < (int)Achievements.AchId.Cnt; i++) {
 					Achievements.Achievement a = Achievements.getAchievement(i);
 					if (a != null && a.getStatus () == -1)
 						tot_complete ++;

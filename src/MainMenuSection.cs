@@ -237,7 +237,7 @@ namespace AlienBreed
         Game.play(SFX.SFX_SELECT);
         m_next_section = Game.m_section_level_select;
         Game.setFade(1.0f);
-        Game.setMapName(0, 1);
+        Game.setMapName((int)GameInfo.storyID.StoryLevel_AB, 1);
       }
 
       return true;

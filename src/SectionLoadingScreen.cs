@@ -169,11 +169,11 @@ namespace AlienBreed
 			}
 			else
 			{
-				if (m_entercode == -2)
+				if (m_entercode == (int)Game.LoadingScreenMagic.ReturnToMainMenu)
 				{
 					m_mode = LoadMode.Mode_Epilogue;
 				}
-				else if (m_entercode == -3)
+				else if (m_entercode == (int)Game.LoadingScreenMagic.ReturnToSavePoint)
 				{
 					m_mode = LoadMode.Mode_Dead;
 				}
@@ -312,7 +312,7 @@ namespace AlienBreed
     		}
 
 			m_credit_timer += frametime;
-			if (m_credit_timer > 30*4 && Game.getWorldID()==0)
+			if (m_credit_timer > 30*4 && Game.getWorldID()==(int)GameInfo.storyID.StoryLevel_AB)
 			{
 				Achievements.accrueProgress(Achievements.AchId.NeverGetItBack, 1);
 			}
