@@ -560,7 +560,7 @@ namespace AlienBreed
 			}
 			else
 			{
-				if (m_curr_ui == m_pause_root_widget && ((int)Controller.getDebouncedButtons() & 256) != 0)
+				if (m_curr_ui == m_pause_root_widget && (Controller.getDebouncedButtons() & Sce.PlayStation.Core.Input.GamePadButtons.Start) != 0)
 				{
 					onBorderBack(null);
 				}
