@@ -94,17 +94,17 @@ namespace AlienBreed
 			{
 				if (!m_noaspect)
 				{
-					int ideal_achievement_width = h * 4/3;
-					int ideal_achievement_height = w * 3/4;
-					if (ideal_achievement_width > w)
+					int ideal_width = h * 4/3;
+					int ideal_height = w * 3/4;
+					if (ideal_width > w)
 					{
-						x -= (ideal_achievement_width - w)/2;
-						w = ideal_achievement_width;
+						x -= (ideal_width - w)/2;
+						w = ideal_width;
 					}
-					else if (ideal_achievement_width < w)
+					else if (ideal_width < w)
 					{
-						y -= (ideal_achievement_height - h)/2;
-						h = ideal_achievement_height;
+						y -= (ideal_height - h)/2;
+						h = ideal_height;
 					}
 				}
 				int w2 = w / 2;
