@@ -330,12 +330,12 @@ namespace AlienBreed
 
 				int hi = SaveMgr.getDeckHighScore(m_story_ix,m_deck_ix+1);
 				int et = -1;
-				int ls = -1;
+				int kills = -1;
 				int cs = -1;
 				if (valid){
 					et = (int)SaveMgr.getDeckPlayTime(m_story_ix,m_deck_ix+1);
 					cs = SaveMgr.getDeckScore(m_story_ix,m_deck_ix+1);
-					ls = SaveMgr.getDeckKills(m_story_ix,m_deck_ix+1);
+					kills = SaveMgr.getDeckKills(m_story_ix,m_deck_ix+1);
 				}
 
 				Sprites.SetColorF(ABTextColour);
@@ -348,7 +348,7 @@ namespace AlienBreed
 				if (et>0) center_font.print2(xxc,xx,sh,sh,m_str_h_m_s); else center_font.print2(xxc,xx,sh,sh,"-");
 				xx += center_font.getHeight2(sh);
 
-				if (ls>=0) center_font.print2(xxc,xx,sh,sh,String.Format ("{0:N0}",ls)); else center_font.print2(xxc,xx,sh,sh,"-");
+				if (kills>=0) center_font.print2(xxc,xx,sh,sh,String.Format ("{0:N0}",kills)); else center_font.print2(xxc,xx,sh,sh,"-");
 				xx += center_font.getHeight2(sh);
 
 				if (cs>=0) center_font.print2(xxc,xx,sh,sh,String.Format ("{0:N0}",cs)); else center_font.print2(xxc,xx,sh,sh,"-");
