@@ -138,7 +138,7 @@ namespace AlienBreed
 
       public CarouselSelectionWidget(int x, int y, int w, int h, CarouselWidget car) : base(x, y, w, h)
       {
-        m_action_filter = 3;
+        m_action_filter = (uint)(Action.Action_OnTouch | Action.Action_OnDrag);
         m_carousel      = car;
         m_dragged       = false;
       }
@@ -237,7 +237,7 @@ namespace AlienBreed
         Game.play(SFX.SFX_SELECT);
         m_next_section = Game.m_section_level_select;
         Game.setFade(1.0f);
-        Game.setMapName(0, 1);
+        Game.setMapName((int)GameInfo.storyID.StoryLevel_AB, 1);
       }
 
       return true;

@@ -261,7 +261,7 @@ namespace AlienBreed
 
         public VScrollWidget(int x, int y, int w, int h, int padding = 0) : base(x, y, w, h)
         {
-			m_action_filter = ( 1<<1 ) | (1<<0); // touch and slide interaction.
+			m_action_filter = (uint)(Action.Action_OnTouch | Action.Action_OnDrag); // touch and slide interaction.
 			m_clip_children = true;
 			m_padding = padding;
             m_item_height = 0;
@@ -772,7 +772,7 @@ namespace AlienBreed
 			}
 			else
 			{
-				m_btn_confirm = new TextButtonWidget( Game.m_button_edges_txtr,margin,btn_y,w-margin,320,new iRect(0,0,(int)(border_width),160,2048,512),null,onConfirmStatic,Game.m_font,50,50,msg_confirm );
+				m_btn_confirm = new TextButtonWidget( Game.m_button_edges_txtr,margin,btn_y,w-margin,320,new iRect(0,0,border_width,160,2048,512),null,onConfirmStatic,Game.m_font,50,50,msg_confirm );
 
 				m_btn_confirm.m_text_x_offset = -0.3f;
 

@@ -330,12 +330,12 @@ namespace AlienBreed
 
 				int hi = SaveMgr.getDeckHighScore(m_story_ix,m_deck_ix+1);
 				int et = -1;
-				int ls = -1;
+				int kills = -1;
 				int cs = -1;
 				if (valid){
 					et = (int)SaveMgr.getDeckPlayTime(m_story_ix,m_deck_ix+1);
 					cs = SaveMgr.getDeckScore(m_story_ix,m_deck_ix+1);
-					ls = SaveMgr.getDeckKills(m_story_ix,m_deck_ix+1);
+					kills = SaveMgr.getDeckKills(m_story_ix,m_deck_ix+1);
 				}
 
 				Sprites.SetColorF(ABTextColour);
@@ -348,7 +348,7 @@ namespace AlienBreed
 				if (et>0) center_font.print2(xxc,xx,sh,sh,m_str_h_m_s); else center_font.print2(xxc,xx,sh,sh,"-");
 				xx += center_font.getHeight2(sh);
 
-				if (ls>=0) center_font.print2(xxc,xx,sh,sh,String.Format ("{0:N0}",ls)); else center_font.print2(xxc,xx,sh,sh,"-");
+				if (kills>=0) center_font.print2(xxc,xx,sh,sh,String.Format ("{0:N0}",kills)); else center_font.print2(xxc,xx,sh,sh,"-");
 				xx += center_font.getHeight2(sh);
 
 				if (cs>=0) center_font.print2(xxc,xx,sh,sh,String.Format ("{0:N0}",cs)); else center_font.print2(xxc,xx,sh,sh,"-");
@@ -398,7 +398,7 @@ namespace AlienBreed
 			public DeckItemWidget(int x,int y,int w,string title,int deck_ix,bool is_locked,bool is_continue,bool is_info):base(Game.m_button_edges_txtr,x,y,w,ItemHeight,null,null,null)
 			{
 				m_lock_txtr = Game.m_icons_txtr;
-				m_action_filter = 0x03;
+				m_action_filter = (uint)(Action.Action_OnTouch | Action.Action_OnDrag);
 				m_double_draw_on_press = true;
 				m_title = title;
 				m_deck_ix = deck_ix;
