@@ -196,7 +196,7 @@ namespace AlienBreed
         Game.play(SFX.SFX_SELECT);
 
         m_next_section = Game.m_section_new_shop;
-        m_shop_mode = 6;
+        m_shop_mode = (int)SectionNewShop.Code.EnterOptions;
 
         Game.setFade(1.0f);
       }
@@ -254,7 +254,7 @@ namespace AlienBreed
       {
         Game.play(SFX.SFX_SELECT);
         m_next_section = Game.m_section_new_shop;
-        m_shop_mode = 1;
+        m_shop_mode = (int)SectionNewShop.Code.EnterShop;
 
         Game.setFade(1.0f);
       }
@@ -273,7 +273,7 @@ namespace AlienBreed
       {
         Game.play(SFX.SFX_SELECT);
         m_next_section = Game.m_section_new_shop;
-        m_shop_mode = 2;
+        m_shop_mode = (int)SectionNewShop.Code.EnterOnlineShop;
 
         Game.setFade(1.0f);
       }

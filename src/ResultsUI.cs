@@ -88,7 +88,7 @@ namespace AlienBreed
 				m_bonus = Game.getConfig().m_bonus*m_total_kills*m_accuracy/100;
 				m_classic_bonus = (SaveMgr.isRetroMode()) ? Game.getConfig().m_classic_bonus:0;
 
-				if (SaveMgr.isMusic()) CSound.playmusic(3);
+				if (SaveMgr.isMusic()) CSound.playmusic((int)Music.END);
 
 				if (m_str_level_complete==null) {
 					m_str_level_complete = TranslationMgr.get("res_level_complete");

@@ -85,7 +85,7 @@ namespace AlienBreed
 			}
 			else
 			{
-				Game.setNextSection(Game.m_section_new_shop, 4);
+				Game.setNextSection(Game.m_section_new_shop, (int)SectionNewShop.Code.EnterShopFromGameToBuyLife);
 				m_game_mode = Mode.ModeBuyingLife;
 				m_end_state = EndState.EndState_None;
 			}
@@ -479,7 +479,7 @@ namespace AlienBreed
 			}
 			case Mode.ModeShop:
 			{
-                Game.setNextSection(Game.m_section_new_shop,0);
+                Game.setNextSection(Game.m_section_new_shop,(int)SectionNewShop.Code.EnterPause);
 				m_game_mode = Mode.ModePlaying;
 				break;
 			}

@@ -38,7 +38,7 @@ namespace AlienBreed.Tests
 			Assert.Equal(SectionInGame.Mode.ModePlaying, mode());
 
 			Play.enterDeck(1, 2, false);
-			Assert.NotEqual(0, SaveMgr.getTrackedItem(80 + 9));	// the ninth item, firedoor
+			Assert.NotEqual(0, SaveMgr.getTrackedItem(SaveMgr.TutorialId_First + 9));	// the ninth item, firedoor
 			Play.run("30 Right");
 			Assert.Equal(SectionInGame.Mode.ModePlaying, mode());
 		}

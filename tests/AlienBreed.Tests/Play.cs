@@ -11,7 +11,7 @@ using Xunit;
 
 namespace AlienBreed.Tests
 {
-	// Runs the game as AppMain.Main does, a frame at a time, fed with PLAN.md's input lines
+	// Runs the game as AppMain.Main does, a frame at a time, fed with the README's input lines
 	public static class Play
 	{
 		class InputEnded : Exception { }
